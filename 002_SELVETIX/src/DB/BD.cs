@@ -18,7 +18,7 @@ namespace DB
     /// writes. The lock is re-entrant, which lets AddBlock call Update, and lets everything call
     /// GetIndex and GetDT while already holding it.
     /// </summary>
-    public class BD
+    public partial class BD
     {
         #region ПЕРЕМЕННЫЕ
 

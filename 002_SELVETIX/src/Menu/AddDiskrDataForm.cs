@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using RMT.MainForm;
+using static SELVETIX.MainForm;
 using SELVETIX.Variables;
 namespace Menu
 {

@@ -72,7 +72,7 @@ namespace Menu
 
 		private void InitializeComponent()
 		{
-			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(Menu.ArhivCopySelForm));
+			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(ArhivCopySelForm));
 			this.pictureBox7 = new PictureBox();
 			this.NewCopyPanel = new Panel();
 			this.NewCopyLabel = new Label();

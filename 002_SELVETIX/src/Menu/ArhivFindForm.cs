@@ -8,7 +8,6 @@ using System.Threading;
 using System.Globalization;
 using SELVETIX;
 using SELVETIX.Variables;
-using RMT.Tools;
 
 namespace Menu
 {
@@ -205,6 +204,24 @@ namespace Menu
 		private byte Get_OnError()
 		{
 			return OnError;
+		}
+
+		public ArhivFindForm()
+		{
+			InitializeComponent();
+			// Stays hidden until Show opens the search.
+			this.Visible = false;
+			Device = MainForm.MForm.Device;
+			YesNoList = new ArrayList();
+			for(byte i = 0; i < Constants_Enums.YesNo.Length; i++)
+			{
+				YesNoList.Add(new NamesClass());
+				((NamesClass)YesNoList[i]).Name = Constants_Enums.YesNo[i];
+			}
+			// One entry per item 1..8, in the order of the switch in OnMenuKeyDown.
+			MenuWindows = new ArrayList(new object[] {MainForm.MForm.UniSelForm, MainForm.MForm.Message,
+				MainForm.MForm.Keyboard, MainForm.MForm.Keyboard, MainForm.MForm.Keyboard, MainForm.MForm.Keyboard,
+				MainForm.MForm.UniSelForm, MainForm.MForm.InfoBox});
 		}
 
 		/// <summary> 

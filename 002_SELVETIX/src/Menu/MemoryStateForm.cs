@@ -186,16 +186,16 @@ public class MemoryStateForm : Form
     DirList.TrimToSize();            
     if(this.Arh)
     {
-     if(Directory.Exists(@"\Storage Card\BD"))
+     if(Directory.Exists(@"\Storage Card\DB"))
      {
       // The folder scan is done under the database lock; the size queries below run outside it.
       lock(SELVETIX.MainForm.MForm.Device.DataBase)
       {
-       string[] sDir = Directory.GetDirectories(@"\Storage Card\BD");
+       string[] sDir = Directory.GetDirectories(@"\Storage Card\DB");
        for(i=0;i<sDir.Length;i++)
        {
         ind = sDir[i].LastIndexOf(@"\");
-        // Keeps only the last path segment: "\Storage Card\BD\X1" becomes "X1".
+        // Keeps only the last path segment: "\Storage Card\DB\X1" becomes "X1".
         if(sDir[i].Length > ind + 1) sDir[i] = sDir[i].Substring(ind+1);
         // Folders whose name starts with '{' are never listed as archives.
         if(sDir[i][0]!='{')  DirList.Add(sDir[i]);

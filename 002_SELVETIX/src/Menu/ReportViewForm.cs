@@ -4,8 +4,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
 using SELVETIX.Variables;
-using RMT.MainForm;
-using RMT.Tools;
+using static SELVETIX.MainForm;
 using OpenNETCF.Windows.Forms;
 
 namespace Menu

@@ -32,6 +32,11 @@ namespace Menu
 		private Set_Val_Handler Set_Val;
 		private TimeSpan TimeS= new TimeSpan();
 
+		public TimeSForm()
+		{
+			InitializeComponent();
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );

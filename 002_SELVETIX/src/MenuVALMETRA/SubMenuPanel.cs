@@ -70,6 +70,11 @@ namespace MenuVALMETRA
         public Rectangle Rect
         {
             get { return pRect; }
+            set
+            {
+                pRect = value;
+                RecalcRects();
+            }
         }
 
         public int ItemsCount
@@ -518,7 +523,7 @@ namespace MenuVALMETRA
                     //устанавливаем геометрию (при необходимости)
                     if ((Rect.Width != rWidth) || (Rect.Height != rHigth) || (Rect.X != rFormX) || (Rect.Y != rFormY) || (Truncated))
                     {
-                        pRect = new Rectangle(rFormX, rFormY, rWidth, rHigth);
+                        Rect = new Rectangle(rFormX, rFormY, rWidth, rHigth);
                     }
                     //обозначем видимость
                     Visible = true;

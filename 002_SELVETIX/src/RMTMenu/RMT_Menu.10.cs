@@ -8,7 +8,6 @@ using SELVETIX.Variables;
 using MenuVALMETRA;
 using Menu;
 using Menu.VirtualKeyboard;
-using Menu.VirtualDigit;
 
 
 namespace RMTMenu
@@ -1469,7 +1468,9 @@ namespace RMTMenu
                         item.ExecuteItem = new Menu_ExecuteItem_Handler(ExecuteDevicePar);
 
                         item = ScreenPropertiesPanel.AddItem("Редактировать экран");
+#if false
                         item.ExecuteItem = new Menu_ExecuteItem_Handler(ExecuteMnemoProp);
+#endif
 
                         item = ScreenPropertiesPanel.AddItem("Удалить экран ");
                         item.ExecuteItem = new Menu_ExecuteItem_Handler(DelScreen);

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
 using SELVETIX.Variables;
+using MenuVALMETRA;
 using Menu.VirtualKeyboard;
 using Menu;
 

@@ -415,6 +415,7 @@ namespace RMTMenu
             return true;
         }
 
+#if false
         private bool ExecuteMnemoProp(MenuItemClass item)
         {
             int num = 0;
@@ -443,6 +444,7 @@ namespace RMTMenu
             }
             return true;
         }
+#endif
 
         private bool AddScreen(MenuItemClass item)
         {

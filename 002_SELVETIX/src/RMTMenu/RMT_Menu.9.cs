@@ -1,12 +1,9 @@
 using System;
 using MenuVALMETRA;
-using ExtensionMethod;
 using OpenNETCF.Drawing;
-using UtilsVALMETRA;
 using System.Windows.Forms;
 using SELVETIX.Variables;
 using System.Runtime.CompilerServices;
-using RMT.Logic;
 
 namespace RMTMenu
 {

@@ -27,7 +27,7 @@ namespace SELVETIX
     {
       this.Parent = Parent;
       this.YearId = YearId;
-      this.Year = "20" + YearId.ToString();
+      this.Year = "20" + YearId.ToString("00");
       this.Month = new System.Collections.ArrayList();
       // Pattern "YY*", e.g. YearId 24 matches 240101 and 241231.
       this.Dirs = Parent.ArhDir.GetDirectories(YearId.ToString("00") + "*");

@@ -421,12 +421,12 @@ namespace SELVETIX
                         logsrt = "";
                         while (count < 6)
                         {
-                            recv = tcpStream.Read(Buffer, count, 6);
+                            recv = tcpStream.Read(Buffer, count, 6 - count);
                             if (recv > 0) count += recv;
                             else return;
                         }
 
-                        if ((Buffer[2] != 0) && (Buffer[3] != 0) && (Buffer[4] != 0)) return;
+                        if ((Buffer[2] != 0) || (Buffer[3] != 0) || (Buffer[4] != 0)) return;
                         len = Buffer[5];
                         if (len == 0) return;
 

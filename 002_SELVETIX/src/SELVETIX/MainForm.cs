@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Globalization;
 using SELVETIX.Variables;
-using RMT.Types.STypes;
 using ImageEditor;
 using OpenNETCF.WindowsCE;
 using OpenNETCF.Windows.Forms;
@@ -41,8 +40,8 @@ namespace SELVETIX
         /// Set at construction and used to stamp journal lines until the first timer tick replaces
         /// it.
         /// </summary>
-        public DateTime DataTimeSys = SELVETIX.Menu.Time.GetDateTime();
-        public DateTime DataTimeSys1 = SELVETIX.Menu.Time.GetDateTime();
+        public DateTime DataTimeSys = global::Menu.Time.GetDateTime();
+        public DateTime DataTimeSys1 = global::Menu.Time.GetDateTime();
         public FuncCalc FCalc = new FuncCalc();
         public Menu.InfoForm InfoBox = new Menu.InfoForm();
         public RMTMenu.RMT_Menu NewMenu = null;

@@ -1,6 +1,6 @@
 using System;
 
-namespace SELVETIX
+namespace SELVETIX.Variables
 {
 	public class NamesClass
 	{

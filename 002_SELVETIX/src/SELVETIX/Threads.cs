@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Threading;
 
 using SELVETIX.Variables;
-using RMT.Units.Media_Counter;
-using RMT.Units.Media_Drive;
 
 #endregion
 
@@ -85,7 +83,7 @@ namespace SELVETIX
                 if (!Device.ITsLoadPrjNow)
                 {
                     // Сигнализируем передачу
-                    if (Device.DevGPIO != null) Device.DevGPIO.Pin_GPIO_Set((uint)Device.GPIO_exchange_pin);
+                    if (Device.DevGPIO != null) Device.DevGPIO.Pin_GPIO_Set(Device.GPIO_exchange_pin);
 
                     switch (Device.OutCOM_Protocol)
                     {
@@ -254,7 +252,7 @@ namespace SELVETIX
                             }
                     }
                     // Сбрасываем сигнал о передаче
-                    if (Device.DevGPIO != null) Device.DevGPIO.Pin_GPIO_Clr((uint)Device.GPIO_exchange_pin);
+                    if (Device.DevGPIO != null) Device.DevGPIO.Pin_GPIO_Clr(Device.GPIO_exchange_pin);
                 }
                 else
                 {
@@ -935,6 +933,14 @@ namespace SELVETIX
                         #endregion
 
                         ItsAlive = true;
+
+                        //Если нужно сохранять на диск - сохраняем
+                        if (Device.NeedToSaveParameters)
+                        {
+                            Device.SaveProject(Device.PrjName, true, true);
+                            Device.SaveCurrProjName();
+                            Device.NeedToSaveParameters = false;
+                        }
                     }
                     catch { }
                 }

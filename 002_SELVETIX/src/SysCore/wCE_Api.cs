@@ -196,6 +196,8 @@ namespace SysCore
 			uint dwParam,        // value passed to callback function
 			uint dwFlags         // flags that control callback function 
 			);
+		[DllImport("coredll.dll", EntryPoint="SetSystemPowerState" , SetLastError=true)]
+		public static extern uint SetSystemPowerState([MarshalAs(UnmanagedType.LPWStr)] string psState, uint StateFlags, uint Options);
 		[DllImport("aygshell.dll", EntryPoint="SHFullScreen" , SetLastError=true)]
 		public static extern bool SHFullScreen(IntPtr hwnd, int nCmdShow);
 

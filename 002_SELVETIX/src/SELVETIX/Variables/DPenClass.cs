@@ -32,6 +32,12 @@ namespace SELVETIX.Variables
             
         }
 
+        public DPenClass(DeviceVariables ParentDevice)
+            : base()
+        {
+            this.ParentDevice = ParentDevice;
+        }
+
 //--------------------------------------------
         public DPenClass(int i, int j)
             : base()

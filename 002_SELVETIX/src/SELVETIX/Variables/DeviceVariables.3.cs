@@ -13,7 +13,7 @@ using System.Windows.Forms;
 -----------------------------------------------
 --------------------------------------------------------------------------*/
 namespace SELVETIX.Variables {
-	public class DeviceVariables : NamesClass		// общие настройки для всех видов регистраторов
+	public partial class DeviceVariables : NamesClass		// общие настройки для всех видов регистраторов
 	{
         /// <summary>
 		/// команда записи параметра по COM порту

@@ -704,9 +704,7 @@ namespace SELVETIX.Variables
 			if(MainForm.MForm.GraphikF.FirstDraw
 				|| MainForm.MForm.GistF.FirstDraw
 				|| MainForm.MForm.TableF.FirstDraw
-				|| MainForm.MForm.TablePerfF.FirstDraw
-				|| MainForm.MForm.DiskretF.FirstDraw
-				|| MainForm.MForm.MnemoF.FirstDraw)
+				|| MainForm.MForm.DiskretF.FirstDraw)
 				return(false);			
 			((ScreenClass)SelectedScreen()).HideScreen();
 			return(true);

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Collections;
 using System.IO;
 using System.Threading;
-using RMT.Hierarchy;
 
 namespace SELVETIX.Variables
 {
@@ -854,7 +853,7 @@ namespace SELVETIX.Variables
                     // parse as an integer are ignored.
                     sUser = Directory.GetDirectories(@Constants_Enums.ProjectsStorage + @"\Users");
                     nUser = (byte)sUser.Length;
-                    lock (hAccessC.User)
+                    lock (hAccessC.User.SyncRoot)
                     {
                         if (nUser > 0)
                         {
@@ -1052,7 +1051,6 @@ namespace SELVETIX.Variables
                 sw.WriteLine(NetAdapter.Subnet_mask);
                 sw.WriteLine(NetAdapter.Gateway);
                 sw.WriteLine(NetAdapter.Port.ToString());
-                sw.WriteLine(NetAdapter.MACaddress);
 
                 sw.Flush();
                 sw.Close();
@@ -1091,6 +1089,7 @@ namespace SELVETIX.Variables
             catch (Exception e1)
             {
                 Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Сбой сохранения проекта <" + PrjName + ">. " + e1.Message, 0));
+                return false;
             }
             finally
             {
@@ -1101,9 +1100,9 @@ namespace SELVETIX.Variables
                 }
                 WatchDog.PinTimer();
                 WatchDog.SetTimer();
+                // ITsLoadPrjNow is cleared whether or not the save succeeded.
+                ITsLoadPrjNow = false;
             }
-            // ITsLoadPrjNow is cleared whether or not the save succeeded.
-            ITsLoadPrjNow = false;
             if (Allsettings)
             {
                 Constants_Enums.SetEVENTEvent(this, new EVENTEventArgs("Конфигурация '" + PrjName + "' сохранена.", 0));

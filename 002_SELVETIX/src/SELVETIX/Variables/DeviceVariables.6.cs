@@ -3,69 +3,15 @@ using System.IO;
 using System.Collections;
 using System.Windows.Forms;
 using System.Drawing;
-using RMT.DB;
-using RMT.UFCOM;
-using RMT.Dialogs;
+using DB;
 
 namespace SELVETIX.Variables
 {
     /// <summary>
     /// Класс содержит все параметры конфигурации прибора.
     /// </summary>
-    public class DeviceVariables : NamesClass
+    public partial class DeviceVariables : NamesClass
     {
-        //--------------------------------------------------------------------
-        public EthernetClass NetAdapter;			 // Вся информация о Ethernet адаптере
-        public WatchDogClass WatchDog;               // Сторожевой таймер
-        //--------------------------------------------------------------------
-        public byte StartScreen;                     // начальное значение активного экрана при запуске
-        public int ActiveScreen;                     // активный экран
-        //--------------------------------------------------------------------
-        public DPenClass EventObject;                // Объект - Функция вызова Системных сообщений
-        //--------------------------------------------------------------------
-
-        public COM_port oCOM;   // COM-порт ведущего устройства
-        public byte OutCOM_Parity;            // паритет для COM-порта
-	    public byte OutCOM_StopBits;          // Стоп-бит для COM-порта
-	    public ProtocolType OutCOM_Protocol;  // Исходящий протокол для COM-порта
-        public byte ExtDevEn;                 // флаг разрешения работы с внешним устройством по интерфейсу
-        public bool ITsLoadPrjNow;      // Выполняется загрузка конфигурации
-        //--------------------------------------------------------------------
-        // Параметры Диагностики
-        //--------------------------------------------------------------------
-        public BD DataBase;
-
-        //--------------------------------------------------------------------
-        public byte MinAddrSearch;          // Минимальный адрес в списке поиска
-        /// <summary>
-        /// Search addresses are limited on load to at most 246 for the minimum and 247 for the
-        /// maximum, with the maximum never below the minimum.
-        /// </summary>
-        public byte MaxAddrSearch;          // Максимальный адрес в списке поиска
-        /// <summary>
-        /// The Max*Count limits cap how many folders each list is loaded from.
-        /// </summary>
-        public int MaxPeriferalsCount;      // Максимальное кол-во периферийных устройств
-        public int MaxPenCount;             // Максимальное кол-во Точек Измерения
-        public int MaxEventCount;           // Максимальное кол-во Событий
-        public int MaxReportCount;          // Максимальное кол-во Отчетов
-        public int MaxScreenCount;          // Максимальное кол-во Экранных форм
-        public ArrayList Periferals;        // Периферийные устройства
-        public ArrayList Pen;               // Точки Измерения
-        public ArrayList Event;             // События
-        public ArrayList Report;            // Отчеты
-        public ArrayList Screen;            // Экранные формы
-
-        //--------------------------------------------------------------------
-        public DateTime Now_Time
-        {
-            // Throws NullReferenceException until a project load has created EventObject.
-            get { return EventObject.scpi_time; }
-        }
-
-        //--------------------------------------------------------------------
-        public string PrjName { get; set; }              // Имя рабочего проекта
-
 
         //--------------------------------------------------------------------
         public bool LoadProject(string PrjName, bool ADCLoad)
@@ -493,10 +439,6 @@ namespace SELVETIX.Variables
                     // установить порт
                     Set_TCPort(sr.ReadLine());
                     
-                    //------------------------------------
-                    // адрес MODBUS'a
-                    tmpstr = sr.ReadLine();
-                    
                     // Lets the message loop run before the adapter settings are read back.
                     Application.DoEvents();
                     NetAdapter.RefreshAdapterSettings();
@@ -764,10 +706,10 @@ namespace SELVETIX.Variables
                         }
                     }
                 }
-                // A new DPenClass is created on every load. Now_Time reads from it, so it must
-                // exist before the database is initiated below.
+                // A new DPenClass is created on every load.
                 EventObject = new DPenClass(this);
                 EventObject.LoadSettings(Constants_Enums.PrjDir + PrjName);
+#if false // изображения мнемосхем: экранов мнемосхем в этой версии нет
                 string dataDirectory = Constants_Enums.StorageDir + @"\" + Constants_Enums.ImgMnemoDir;
                 if (Directory.Exists(dataDirectory))
                 {
@@ -796,6 +738,7 @@ namespace SELVETIX.Variables
                         }
                     }
                 }
+#endif
                 // Reached only when nothing above threw.
                 SaveCurrProjName();
             }
@@ -812,9 +755,8 @@ namespace SELVETIX.Variables
                 if(sr != null) sr.Close();
                 WatchDog.PinTimer();
                 WatchDog.SetTimer();
+                ITsLoadPrjNow = false;
             }
-
-            ITsLoadPrjNow = false;
 
             // err_cnt counts unparsed lines, non-numeric folder names and LoadSettings or
             // LoadDataSettings calls that returned false. The total is reported once.

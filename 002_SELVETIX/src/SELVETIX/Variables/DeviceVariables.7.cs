@@ -6,7 +6,6 @@ using System.Data;
 using System.Net.Sockets;
 using Menu;
 
-using SELVETIX.DevComponent;
 
 namespace SELVETIX.Variables
 {
@@ -28,10 +27,13 @@ namespace SELVETIX.Variables
 		public byte uCriticalSize			= 80;				// процент заполнения, уровень свободной памяти, до которого программа обеспечивает нормальное функционирование
 		public byte HDDCriticalSize			= 90;
 		public byte HDDVeryCriticalSize		= 97;
+		public byte DBCriticalSize			= 97;
+		public bool LowDBMemory;
 
 		//Служебные параметры
 		public long TotalBytes				= 1000000000;		//Всего места на жёстком диске
 		public long FreeBytes				= 1000000000;		//Свободно байт на жёстком диске
+		public long OldDbSize;									//Размер скопированных архивов, подлежащих удалению
 		public DateTime NextScreenSwitchTime= Time.GetDateTime();	//Следующее время переключения страниц
 		public byte SWtime					= 1;		// период переключения экранов, с.
 		public byte WaitTime				= 10;		// период выхода в ПЭ0 при отсутствии на входе при нажатии кнопки разблокировки, с

@@ -381,6 +381,11 @@ namespace SELVETIX.Variables
 			return true;
 		}		
 		//--------------------------------
+		public bool Get_OldDbSize()
+		{
+			return DataBase.GetSize((byte)1, out OldDbSize);
+		}
+		//--------------------------------
 		//--------------------------------
 		public void Set_ScreenScroll(byte val)
 		{
@@ -917,7 +922,7 @@ namespace SELVETIX.Variables
 		//--------------------------------
 		public void Set_OutCOM_BaudRate(byte val)
 		{
-			if (val >= Constants_Enums.ComSpeedArray.Length) val=(byte)(Constants_Enums.ComSpeedArray.Length - 1);
+			if (val >= Constants_Enums.ComSpeed.Length) val=(byte)(Constants_Enums.ComSpeed.Length - 1);
 			if (this.oCOM!=null)
 			{
 				if (this.oCOM.SetBaudRate(Constants_Enums.ComSpeed[val]))

@@ -11,6 +11,8 @@ namespace SELVETIX.Variables
         public long iW;
         public long iR;
         public uint IndexDB;
+        public int DirIntS;                 //Папка дня архива (ггммдд) для чтения
+        public string DBName { get { return Name; } }   //Имя события в базе данных
         public DateTime onEvent;
         public DateTime offEvent;
         [NonSerialized]
@@ -98,6 +100,17 @@ namespace SELVETIX.Variables
         public int MaxDataCount;
         public ArrayList Data;
 
+        public EventClass(DeviceVariables ParentDevice, string name)
+        {
+            this.ParentDevice = ParentDevice;
+            Name = name;
+            arDB = new ArrayList();
+            Calc = "0";
+            Func = new FuncCalc();
+            MaxDataCount = 70;              //строк в списке исходных данных меню
+            Data = new ArrayList();
+            Set_color(0);
+        }
 //-------------------------------------------
         public void Set_color(byte val)
         {
@@ -239,10 +252,6 @@ namespace SELVETIX.Variables
             StreamReader sr = null;
             byte Err=0;
             byte x = 0;
-            byte DirInd = 0;
-            byte k=0;
-            int z=0;
-            string[] a;
             // Settings live under PrjDir, the project name, Events, then this event's Index.
             // Event.selvetix holds name, color and formula on three lines, and each linked signal
             // has its own numbered folder under DPenData.
@@ -273,7 +282,32 @@ namespace SELVETIX.Variables
                 }
 
                 Set_Calc(sr.ReadLine());
-
+            }
+            catch (Exception E)
+            {
+                Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка загр. параметров события " + Name + "." + E.Message, 0));
+                rez = false;
+            }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
+            }
+            return rez;
+        }
+//-------------------------------------------
+        // Сигналы события загружаются после того, как загружены все события.
+        public bool LoadDataSettings()
+        {
+            byte DirInd = 0;
+            byte k=0;
+            int z=0;
+            string[] a;
+            bool rez = true;
+            try
+            {
                 // Old signals and formula parameters are dropped first, so a reload replaces them
                 // rather than adding to them.
                 Data.Clear();
@@ -325,13 +359,6 @@ namespace SELVETIX.Variables
             {
                 Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Ошибка загр. параметров события " + Name + "." + E.Message, 0));
                 rez = false;
-            }
-            finally
-            {
-                if (sr != null)
-                {
-                    sr.Close();
-                }
             }
             return rez;
         }

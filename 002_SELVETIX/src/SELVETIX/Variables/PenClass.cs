@@ -4,11 +4,10 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Drawing;
 using SELVETIX;
-using RMT.Menu;
-using RMT.DrawingVALMETRA;
-using RMT.MainForm;
+using Menu;
+using DrawingVALMETRA;
 using SELVETIX.Variables;
-using RMT.DB;
+using DB;
 
 namespace SELVETIX.Variables
 {
@@ -25,6 +24,8 @@ namespace SELVETIX.Variables
         public DeviceVariables ParentDevice;						//Указатель на главный объект
         public int Index;											//Номер пера
         public int IndexDB;											//Номер пера в базе
+        public int DirIntS;											//Папка дня архива (ггммдд) для чтения
+        public string DBName{get{return Name;}}						//Имя пера в базе данных
         public long iW=-1;												//индекс для упрвления буфером записи
         public long iF=-1;												//индекс для упрвления буфером записи архива
         public long iR=-1;											//Индекс записи в таблице архива для загрузки из архива
@@ -91,6 +92,8 @@ namespace SELVETIX.Variables
 		public double MinVal;										//Минимальное значения пера для отображения
 		public bool gistMinVal_new;									//Флаг - MinVal обновлено на графике
 		public bool grafMinVal_new;									//Флаг - MinVal обновлено на кривой
+		public double MaxVar;										//Макс. изменение значения за цикл опроса
+		public byte MaxSkip;										//Макс. число пропущенных значений
 		
 	
 		//Уставки пера
@@ -161,6 +164,26 @@ namespace SELVETIX.Variables
         public int MaxDataCount = 3;								//Макимальное кол-во выходных значений
         public ArrayList Data;										//Буфер выходных значений
 
+        public PenClass(DeviceVariables ParentDevice, string name)
+        {
+            this.ParentDevice = ParentDevice;
+            Name = name;
+            width = 1;
+            wPen = new PenVALMETRA(Constants_Enums.ColorList[color], width);
+            Calc = "0";
+            Func = new FuncCalc();
+            ErrorObject = new NamesClass();
+            MaxUstCount = 20;										//строк в списке уставок меню
+            Ust = new ArrayList();
+            Trend = new ArrayList();
+            Data = new ArrayList();
+            arDB = new ArrayList();
+            arDBF = new ArrayList();
+            TmpArray = new ArrayList();
+            MaxVal = 100;
+            Delta = (MaxVal - MinVal)/16;
+        }
+        //---
         public void Set_Razm(Byte val)
         {
             // An out-of-range index is clamped to the last table entry rather than rejected.
@@ -670,6 +693,32 @@ namespace SELVETIX.Variables
             return MinVal.ToString();
         }
         //---
+        public void Set_MaxVar(string val)
+        {
+            Byte e = 0;
+            double k = StrToFloat(val, out e);
+            if ((k >= 0) && (k < 10000) && (e == 0))
+                MaxVar = k;
+        }
+        //---
+        public string Getstr_MaxVar()
+        {
+            return MaxVar.ToString();
+        }
+        //---
+        public void Set_MaxSkip(string val)
+        {
+            Byte e = 0;
+            int k = StrToInt(val, out e);
+            if ((k >= 0) && (k < 6) && (e == 0))
+                MaxSkip = (Byte)k;
+        }
+        //---
+        public string Getstr_MaxSkip()
+        {
+            return MaxSkip.ToString();
+        }
+        //---
         public void Set_GMode(Byte val)
         {
             if (val >= Constants_Enums.OnOff.Length)
@@ -1082,8 +1131,8 @@ namespace SELVETIX.Variables
                 FILE = new StreamReader(path + "\\Pen.rmt");
                 // Lines are read in the fixed order written by SaveSettings: Name, Razm, RazmStr,
                 // color, width, Calc, DType, zn, MaxVal, MinVal, GMode, ArchivationEnable, Period
-                // h/m/s, PeriodF h/m/s, DataToDB. A line that fails to parse keeps the current
-                // value.
+                // h/m/s, PeriodF h/m/s, DataToDB, MaxVar, MaxSkip. A line that fails to parse keeps
+                // the current value.
                 Set_Name(FILE.ReadLine());
                 //---
                 s = FILE.ReadLine();
@@ -1161,6 +1210,8 @@ namespace SELVETIX.Variables
                 byteval = StrToByte(s, out Err);
                 if (Err == 0)
                     Set_DataToDB(byteval);
+                Set_MaxVar(FILE.ReadLine());
+                Set_MaxSkip(FILE.ReadLine());
                 //---
                 //уставки
                 Ust.Clear();
@@ -1291,6 +1342,8 @@ namespace SELVETIX.Variables
                 FILE.WriteLine(PeriodF.Minutes.ToString());
                 FILE.WriteLine(PeriodF.Seconds.ToString());
                 FILE.WriteLine(DataToDB.ToString());
+                FILE.WriteLine(MaxVar.ToString());
+                FILE.WriteLine(MaxSkip.ToString());
                 //---
                
 				path = Constants_Enums.PrjDir + ParentDevice.PrjName + "\\Pens\\" + Index.ToString()+"\\PenData";
@@ -1470,6 +1523,8 @@ namespace SELVETIX.Variables
             public PenClass ParentPen;								//Родитьльское перо
 			public int Index = 0;									//Код уставки
 			public int IndexDB = -1;								//Код уставки в базе данных
+            public int DirIntS;										//Папка дня архива (ггммдд) для чтения
+            public string DBName{get{return Name;}}					//Имя уставки в базе данных
             //---
             public long iR = -1;									//Указатель на запись в /Base/Archiv/Event_Ust/log
             //---
@@ -1590,6 +1645,8 @@ namespace SELVETIX.Variables
             public bool grafType_new = false;									//Флаг - Type обновлено в кривой
             public byte Major = 0;												//Мажоритарная логика срабатывания уставки
             public int TimeOut = 0;												//Задержка включения уставки
+            public byte Cost = 0;												//Значимость уставки (Constants_Enums.UstCostType)
+            public bool SelectedByTest = false;									//Уставка выбрана в режиме теста уставок
             /// <summary>
             /// The delay is kept in sync with TimeOut only through Set_TimeOut.
             /// </summary>
@@ -1749,6 +1806,18 @@ namespace SELVETIX.Variables
                 return Constants_Enums.MajorType[Major];
             }
             //---
+            public void Set_Cost(Byte val)
+            {
+                if (val >= Constants_Enums.UstCostType.Length)
+                    val = 0;
+                Cost = val;
+            }
+            //---
+            public string Getstr_Cost()
+            {
+                return Constants_Enums.UstCostType[Cost];
+            }
+            //---
             //---
             public void Set_TimeOut(string val)
             {
@@ -1879,7 +1948,7 @@ namespace SELVETIX.Variables
                     }
                     FILE = new StreamReader(path + "\\Setting.rmt");
                     // Lines are read in the order SaveSettings writes them: Name, Value, Gister,
-                    // Type, Major, TimeOut.
+                    // Type, Major, TimeOut, Cost.
                     Set_Name(FILE.ReadLine());
                     Set_Value(FILE.ReadLine());
                     Set_Gister(FILE.ReadLine());
@@ -1895,6 +1964,11 @@ namespace SELVETIX.Variables
                         Set_Major(byteval);
                     //---
                     Set_TimeOut(FILE.ReadLine());
+                    //---
+                    s = FILE.ReadLine();
+                    byteval = StrToByte(s, out Err);
+                    if (Err == 0)
+                        Set_Cost(byteval);
                 }
                 catch (Exception ex)
                 {
@@ -1927,6 +2001,7 @@ namespace SELVETIX.Variables
                     FILE.WriteLine(Type.ToString());
                     FILE.WriteLine(Major.ToString());
                     FILE.WriteLine(TimeOut.ToString());
+                    FILE.WriteLine(Cost.ToString());
                 }
                 catch (Exception ex)
                 {
@@ -1975,6 +2050,8 @@ namespace SELVETIX.Variables
             public long iW = -1;
             public int Index = 0;									//Код тренда
 			public int IndexDB = -1;                                //Код тренда в базе данных
+            public int DirIntS;										//Папка дня архива (ггммдд) для чтения
+            public string DBName{get{return Name;}}					//Имя тренда в базе данных
             //---
             public long iR = -1;
             //---

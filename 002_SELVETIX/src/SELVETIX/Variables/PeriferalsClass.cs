@@ -24,6 +24,9 @@ namespace SELVETIX.Variables
 		public class Channal_class:NamesClass
 		{
 			public int DirIntS;
+			public int Index = 0; //индекс в коллекции (0.....255). Важно т.к. в файле сораняется структура в виде файлов/папок.
+			public long iW = -1; //FileOffset for Write
+			public int IndexDB = -1; //index for data base
 			public PeriferalsClass ParentPeriferal;
 ///			--------------------------------------------------------
 //			Номер канала в модуле.
@@ -1393,6 +1396,10 @@ namespace SELVETIX.Variables
 		public DateTime LineOffTime=Menu.Time.GetDateTime();
 		public byte MissingParcels=0;
 		public TimeSpan MisCheckPeriod=new TimeSpan(0,5,0);
+		public bool ReFreshLine=false;//повторная проверка связи: предупреждение об отключении не повторять
+
+		public DeviceVariables ParentDevice;
+		public int Index = 0;
 
 
 		public string Get_TypeS(){return Types;}

@@ -53,7 +53,7 @@ namespace SELVETIX.Variables
 		public  int BreaksCount = 0; // счётчик перерывов (перегорания)
 		
 		public  int MaxDataCount =0; //максимальное количество вычислений в пределах страницы отчёта
-		public  byte PageLength = 12; //длина страницы целиком
+		public  byte PageLength = 72; //длина страницы целиком
 		public  int MaxPageCount = 28; //максимальное количество страниц отчёта, после чего отчёт перезаписывается с начала
 		public ArrayList Data; //содержит данные отчёта
 		/// <summary>

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using System.IO;
-using RMT.Menu;
-using RMT.Function;
-using RMT.Bin;
 
 
 namespace SELVETIX.Variables
@@ -24,6 +21,10 @@ namespace SELVETIX.Variables
 		/// enforces that.
 		/// </summary>
 		public byte Align = 0;         //выравнивание графиков
+		public byte Type = 0;          //тип экрана (Constants_Enums.ScreenType)
+		public int RowCount = 20;      //число строк таблицы экрана
+		public int ColCount = 12;      //число столбцов таблицы экрана
+		public enum ScreenTypeVars : byte { Restrict = 0 }	//обычный экран: график, гистограмма, таблица
 
 		public int MaxPenCount = 12;
 		/// <summary>
@@ -38,7 +39,7 @@ namespace SELVETIX.Variables
 		public bool UpBtn = false;     //нажатие кнопки Вверх
 		public bool DownBtn = false;   //нажатие кнопки Вниз
 
-		public DateTime TimeToShow = Menu.Menu.Time.GetDateTime();
+		public DateTime TimeToShow = global::Menu.Time.GetDateTime();
 	//---------- классы -------------
 		public DeviceVariables ParentDevice;
 		public GraphicClass Graphic;
@@ -80,25 +81,67 @@ namespace SELVETIX.Variables
 		//строковое описание выравнивания графиков
 		public string Getstr_Align()
 		{
-			return SELVETIX.Bin.Constants_Enums.ScreenAlign[(int)Align];
+			return SELVETIX.Variables.Constants_Enums.ScreenAlign[(int)Align];
+		}
+
+		//установка типа экрана
+		public void Set_Type(byte val)
+		{
+			if (val >= Constants_Enums.ScreenType.Length) val = (byte)(Constants_Enums.ScreenType.Length - 1);
+			lock (this)
+			{
+				Type = val;
+			}
+		}
+
+		//строковое описание типа экрана
+		public string Getstr_Type()
+		{
+			return SELVETIX.Variables.Constants_Enums.ScreenType[(int)Type];
+		}
+
+		//установка числа строк таблицы экрана
+		public void Set_RowCount(string val)
+		{
+			byte k;
+			int k1 = StrToInt(val, out k);
+			if ((k1 >= 1) && (k1 <= 20) && (k == 0)) RowCount = k1;
+		}
+
+		public string Getstr_RowCount()
+		{
+			return RowCount.ToString();
+		}
+
+		//установка числа столбцов таблицы экрана
+		public void Set_ColCount(string val)
+		{
+			byte k;
+			int k1 = StrToInt(val, out k);
+			if ((k1 >= 1) && (k1 <= 12) && (k == 0)) ColCount = k1;
+		}
+
+		public string Getstr_ColCount()
+		{
+			return ColCount.ToString();
 		}
 
 		//Возвращает надпись из массива строк Constants_Enums.OnOff для Showing экрана графика
 		public string Getstr_Graphic()
 		{
-			return SELVETIX.Bin.Constants_Enums.OnOff[(int)Graphic.Visible];
+			return SELVETIX.Variables.Constants_Enums.OnOff[(int)Graphic.Visible];
 		}
 
 		//Возвращает надпись из массива строк Constants_Enums.OnOff для Showing экрана Гистограммы
 		public string Getstr_Gistogram()
 		{
-			return SELVETIX.Bin.Constants_Enums.OnOff[(int)Gistogram.Visible];
+			return SELVETIX.Variables.Constants_Enums.OnOff[(int)Gistogram.Visible];
 		}
 
 		//Возвращает надпись из массива строк Constants_Enums.OnOff для Showing экрана Таблицы
 		public string Getstr_Table()
 		{
-			return SELVETIX.Bin.Constants_Enums.OnOff[(int)Table.Visible];
+			return SELVETIX.Variables.Constants_Enums.OnOff[(int)Table.Visible];
 		}
 
 		#region управление массивом DPen
@@ -545,7 +588,7 @@ namespace SELVETIX.Variables
 					return false;
 				}
 				inf = new StreamReader(path + "\\Screen.rmt");
-				// Screen.rmt line order is Name, then Align, matching SaveSettings.
+				// Screen.rmt line order is Name, Align, Type, RowCount, ColCount, matching SaveSettings.
 				Set_Name(inf.ReadLine());
 				st = inf.ReadLine();
 				k3 = StrToByte(st, out k);
@@ -555,6 +598,10 @@ namespace SELVETIX.Variables
                 {
                     Set_Align(k3);
                 }
+				k3 = StrToByte(inf.ReadLine(), out k);
+				if (k == 0) Set_Type(k3);
+				Set_RowCount(inf.ReadLine());
+				Set_ColCount(inf.ReadLine());
 
 				// Without a PenData folder the screen ends up with no analog pens.
 				Pen.Clear();
@@ -672,6 +719,9 @@ namespace SELVETIX.Variables
 				outf = new StreamWriter(fs);
 				outf.WriteLine(Name);
 				outf.WriteLine(Align.ToString());
+				outf.WriteLine(Type.ToString());
+				outf.WriteLine(RowCount.ToString());
+				outf.WriteLine(ColCount.ToString());
 
 				//сохраняем массив настроек перьев
 				path += "\\PenData";
@@ -810,7 +860,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_Visible()
 			{
-				return SELVETIX.Bin.Constants_Enums.OnOff[(int)Visible];
+				return SELVETIX.Variables.Constants_Enums.OnOff[(int)Visible];
 			}
 
 
@@ -832,7 +882,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_PaperSpeed()
 			{
-				return SELVETIX.Bin.Constants_Enums.PaperSpeed[(int)PaperSpeed];
+				return SELVETIX.Variables.Constants_Enums.PaperSpeed[(int)PaperSpeed];
 			}
 
 
@@ -852,7 +902,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра перевод в Color
 			public System.Drawing.Color Getcol_PaperColor()
 			{
-				return SELVETIX.Bin.Constants_Enums.ColorList[(int)PaperColor];
+				return SELVETIX.Variables.Constants_Enums.ColorList[(int)PaperColor];
 			}
 
 
@@ -872,7 +922,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_GridEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)GridEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)GridEnable];
 			}
 
 
@@ -926,7 +976,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра перевод в Color
 			public System.Drawing.Color Getcol_GridColor()
 			{
-				return SELVETIX.Bin.Constants_Enums.ColorList[(int)GridColor];
+				return SELVETIX.Variables.Constants_Enums.ColorList[(int)GridColor];
 			}
 
 
@@ -946,7 +996,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_Scale()
 			{
-				return SELVETIX.Bin.Constants_Enums.GraphicScale[(int)Scale];
+				return SELVETIX.Variables.Constants_Enums.GraphicScale[(int)Scale];
 			}
 
 
@@ -966,7 +1016,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_UstEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)UstEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)UstEnable];
 			}
 
 
@@ -986,7 +1036,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_PerfEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)PerfEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)PerfEnable];
 			}
 
 
@@ -1006,7 +1056,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_PenEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)PenEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)PenEnable];
 			}
 
 
@@ -1026,7 +1076,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_TimeEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)TimeEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)TimeEnable];
 			}
 
 
@@ -1046,7 +1096,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_DateEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)DateEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)DateEnable];
 			}
 
 
@@ -1066,7 +1116,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра перевод в Color
 			public System.Drawing.Color Getcol_FontColor()
 			{
-				return SELVETIX.Bin.Constants_Enums.ColorList[(int)FontColor];
+				return SELVETIX.Variables.Constants_Enums.ColorList[(int)FontColor];
 			}
 
 			//установка параметра DiskrEnable
@@ -1085,7 +1135,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_DiskrEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)DiskrEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)DiskrEnable];
 			}
 
 
@@ -1278,7 +1328,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_Visible()
 			{
-				return SELVETIX.Bin.Constants_Enums.OnOff[(int)Visible];
+				return SELVETIX.Variables.Constants_Enums.OnOff[(int)Visible];
 			}
 
 
@@ -1298,7 +1348,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра перевод в Color
 			public System.Drawing.Color Getcol_PaperColor()
 			{
-				return SELVETIX.Bin.Constants_Enums.ColorList[(int)PaperColor];
+				return SELVETIX.Variables.Constants_Enums.ColorList[(int)PaperColor];
 			}
 
 
@@ -1342,7 +1392,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_Scale()
 			{
-				return SELVETIX.Bin.Constants_Enums.GraphicScale[(int)Scale];
+				return SELVETIX.Variables.Constants_Enums.GraphicScale[(int)Scale];
 			}
 
 
@@ -1362,7 +1412,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_ShowTableRamka()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)ShowTableRamka];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)ShowTableRamka];
 			}
 
 
@@ -1506,7 +1556,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_Visible()
 			{
-				return SELVETIX.Bin.Constants_Enums.OnOff[(int)Visible];
+				return SELVETIX.Variables.Constants_Enums.OnOff[(int)Visible];
 			}
 
 
@@ -1526,7 +1576,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра перевод в Color
 			public System.Drawing.Color Getcol_PaperColor()
 			{
-				return SELVETIX.Bin.Constants_Enums.ColorList[(int)PaperColor];
+				return SELVETIX.Variables.Constants_Enums.ColorList[(int)PaperColor];
 			}
 
 
@@ -1546,7 +1596,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_MaxMinEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)MaxMinEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)MaxMinEnable];
 			}
 
 
@@ -1566,7 +1616,7 @@ namespace SELVETIX.Variables
 			//чтение строкового значения параметра
 			public string Getstr_HiLoEnable()
 			{
-				return SELVETIX.Bin.Constants_Enums.YesNo[(int)HiLoEnable];
+				return SELVETIX.Variables.Constants_Enums.YesNo[(int)HiLoEnable];
 			}
 
 			
