@@ -241,10 +241,13 @@ namespace DrawingVALMETRA
         {
             Draw(delegate(Graphics g)
             {
-                using (Bitmap part = Source.Buffer.Clone(new Rectangle(xSrc, ySrc, Width, Height), Source.Buffer.PixelFormat))
+                // as BitBlt, only the part inside the source is copied
+                Rectangle src = Rectangle.Intersect(new Rectangle(xSrc, ySrc, Width, Height), new Rectangle(Point.Empty, Source.Buffer.Size));
+                if (src.Width <= 0 || src.Height <= 0) return;
+                using (Bitmap part = Source.Buffer.Clone(src, Source.Buffer.PixelFormat))
                 {
                     g.CompositingMode = CompositingMode.SourceCopy;
-                    g.DrawImage(part, x, y, Width, Height);
+                    g.DrawImage(part, x + src.X - xSrc, y + src.Y - ySrc, src.Width, src.Height);
                     g.CompositingMode = CompositingMode.SourceOver;
                 }
             }, new Rectangle(x, y, Width, Height), 0, false);

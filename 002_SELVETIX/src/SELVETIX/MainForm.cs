@@ -2443,12 +2443,16 @@ namespace SELVETIX
 			StartForm.LoadLogAdd("Создание визуального интерфейса...");
 			System.Threading.Thread.Sleep(3000);
             GraphikF = new Chart.GraphikForm();
+			GraphikF.TopLevel = false;
 			Controls.Add(GraphikF);
             GistF = new Chart.GistogrammForm();
+            GistF.TopLevel = false;
             Controls.Add(GistF);
             TableF = new Chart.TableForm();
+			TableF.TopLevel = false;
 			Controls.Add(TableF);
             DiskretF = new Chart.DiskretForm();
+            DiskretF.TopLevel = false;
             Controls.Add(DiskretF);
 			StartForm.LoadLogAdd("Создание визуального интерфейса. Ок.");
             DateTime T2 = Device.Now_Time;
