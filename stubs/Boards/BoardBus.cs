@@ -9,7 +9,8 @@ using System.Threading;
 namespace Boards
 {
 	/// <summary>
-	/// One board. Type 37 - 6 ADC channels, 38 - discrete inputs and relays, 42 - 6 current outputs.
+	/// One board. Type 37 - 6 ADC channels, 38 - discrete inputs and relays, 42 - 6 current outputs;
+	/// 0x39 - an external MODBUS module EL-4019 with 8 analog inputs.
 	/// Parameters are kept as the hex text of the parcels, keyed by "CC"+"PPPP" (channel, parameter).
 	/// </summary>
 	public class Board
@@ -28,7 +29,7 @@ namespace Boards
 			this.Address = Address;
 			this.DInCount = DInCount;
 			this.RelayCount = RelayCount;
-			for (int ch = 1; ch <= 6 && Type != 38; ch++)
+			for (int ch = 1; ch <= (Type == 0x39 ? 8 : 6) && Type != 38; ch++)
 			{
 				string c = ch.ToString("D2");
 				if (Type == 42)
@@ -84,25 +85,51 @@ namespace Boards
 			return s;
 		}
 
-		// Per channel: state byte and float. Odd channels follow a sine, even ones a ramp, over DiapMin..DiapMax,
-		// with period 60 s + 30 s per channel; corrected by Corr0/CorrDiap when CorrEnable; state 3 outside CutLow..CutHi.
+		// Per channel: state byte and float.
 		string Channels(double Seconds)
 		{
 			StringBuilder s = new StringBuilder();
+			byte state;
 			for (int ch = 1; ch <= 6; ch++)
 			{
-				string c = ch.ToString("D2");
-				double x = Seconds / (30.0 + 30.0 * ch), f = x - Math.Floor(x);
-				double k = ch % 2 == 1 ? 0.5 + 0.45 * Math.Sin(2 * Math.PI * x) : 0.05 + 0.9 * f;
-				double v = HexFloat(Param[c + "0110"]) + k * (HexFloat(Param[c + "0111"]) - HexFloat(Param[c + "0110"]));
-				if (Param[c + "011E"] == "01") v = v * HexFloat(Param[c + "011A"]) + HexFloat(Param[c + "0114"]);
-				byte state = (byte)(v < HexFloat(Param[c + "0118"]) || v > HexFloat(Param[c + "0119"]) ? 3 : 0);
-				s.Append(state.ToString("X2")).Append(FloatHex((float)v));
+				float v = Value(ch, Seconds, out state);
+				s.Append(state.ToString("X2")).Append(FloatHex(v));
 			}
 			return s.ToString();
 		}
 
-		// Hex as the recorder's COM_port writes it: the number most significant byte first.
+		// Odd channels follow a sine, even ones a ramp, over DiapMin..DiapMax, with period 60 s + 30 s per channel;
+		// corrected by Corr0/CorrDiap when CorrEnable; state 3 outside CutLow..CutHi.
+		public float Value(int ch, double Seconds, out byte State)
+		{
+			string c = ch.ToString("D2");
+			double x = Seconds / (30.0 + 30.0 * ch), f = x - Math.Floor(x);
+			double k = ch % 2 == 1 ? 0.5 + 0.45 * Math.Sin(2 * Math.PI * x) : 0.05 + 0.9 * f;
+			double v = HexFloat(Param[c + "0110"]) + k * (HexFloat(Param[c + "0111"]) - HexFloat(Param[c + "0110"]));
+			if (Param[c + "011E"] == "01") v = v * HexFloat(Param[c + "011A"]) + HexFloat(Param[c + "0114"]);
+			State = (byte)(v < HexFloat(Param[c + "0118"]) || v > HexFloat(Param[c + "0119"]) ? 3 : 0);
+			return (float)v;
+		}
+
+		/// <summary>
+		/// MODBUS input/holding register: 1024 - type; 1296 + 4*n - channel n+1: float high word, low word, state, 0.
+		/// False if there is no such register.
+		/// </summary>
+		public bool Register(int Reg, double Seconds, out ushort Val)
+		{
+			Val = 0;
+			byte state;
+			if (Reg == 1024) Val = Type;
+			else if (Reg >= 1296 && Reg < 1296 + 32)
+			{
+				uint u = BitConverter.ToUInt32(BitConverter.GetBytes(Value((Reg - 1296) / 4 + 1, Seconds, out state)), 0);
+				int k = (Reg - 1296) % 4;
+				Val = (ushort)(k == 0 ? u >> 16 : k == 1 ? u : k == 2 ? state : 0u);
+			}
+			else return false;
+			return true;
+		}
+
 		// Numbers go as their bytes in memory order (least significant first), as COM_port.StrToHex reads them.
 		public static string FloatHex(float v) { return BitConverter.ToString(BitConverter.GetBytes(v)).Replace("-", ""); }
 		public static float HexFloat(string s) { return BitConverter.ToSingle(BitConverter.GetBytes(HexNumber(s)), 0); }
@@ -111,13 +138,15 @@ namespace Boards
 
 	/// <summary>
 	/// The boards on one serial line. Spec: comma-separated "adc:ADDR", "relay:ADDR[:DI[:DO]]" (counts in 8s),
-	/// "pvi:ADDR". A board that is absent or not Online stays silent.
+	/// "pvi:ADDR", or external MODBUS modules "el4019:ADDR" (the line then speaks MODBUS RTU). A board that is
+	/// absent or not Online stays silent.
 	/// </summary>
 	public class BoardBus
 	{
 		public const string DefaultSpec = "adc:1,relay:2:8:8";
 		public List<Board> Boards = new List<Board>();
 		public TextWriter Log = Console.Out;
+		public bool Modbus;
 		Stream Input, Output;
 		Thread Worker;
 		DateTime Started = DateTime.Now;
@@ -139,6 +168,7 @@ namespace Boards
 				byte a = byte.Parse(f[1]);
 				if (f[0] == "adc") Boards.Add(new Board(37, a, 0, 0));
 				else if (f[0] == "pvi") Boards.Add(new Board(42, a, 0, 0));
+				else if (f[0] == "el4019") { Boards.Add(new Board(0x39, a, 0, 0)); Modbus = true; }
 				else if (f[0] == "relay") Boards.Add(new Board(38, a, f.Length > 2 ? byte.Parse(f[2]) : (byte)8, f.Length > 3 ? byte.Parse(f[3]) : (byte)8));
 				else throw new ArgumentException("unknown board type: " + f[0]);
 			}
@@ -153,30 +183,74 @@ namespace Boards
 			Worker.Start();
 		}
 
-		/// <summary>Reads parcels line by line (CR LF) and answers each; runs until the stream fails.</summary>
+		/// <summary>Reads requests (parcels ended by CR LF, or MODBUS frames) and answers each; runs until the stream fails.</summary>
 		public void Run()
 		{
-			byte[] buf = new byte[256];
-			string rx = "";
+			byte[] buf = new byte[1024], a;
+			int n = 0, r, e;
 			while (true)
 			{
-				int n;
-				try { n = Input.Read(buf, 0, buf.Length); }
-				catch (IOException) { n = 0; }
+				try { r = Input.Read(buf, n, buf.Length - n); }
+				catch (IOException) { r = 0; }
 				catch (ObjectDisposedException) { return; }
-				if (n <= 0) { Thread.Sleep(100); continue; }
-				rx += Enc.GetString(buf, 0, n);
-				int e;
-				while ((e = rx.IndexOf('\n')) >= 0)
+				if (r <= 0) { Thread.Sleep(100); continue; }
+				n += r;
+				while ((e = Frame(buf, n)) > 0)
 				{
-					string a = Answer(rx.Substring(0, e).TrimEnd('\r'));
-					rx = rx.Substring(e + 1);
+					string s = Modbus ? null : Answer(Enc.GetString(buf, 0, e).TrimEnd('\r', '\n'));
+					a = Modbus ? ModbusAnswer(buf, e) : s == null ? null : Enc.GetBytes(s + "\r\n");
+					Array.Copy(buf, e, buf, 0, n -= e);
 					if (a == null) continue;
-					byte[] b = Enc.GetBytes(a + "\r\n");
-					Output.Write(b, 0, b.Length);
+					Output.Write(a, 0, a.Length);
 					Output.Flush();
 				}
+				if (n == buf.Length) n = 0;
 			}
+		}
+
+		// Length of the first whole request: a line up to LF, or a MODBUS frame (8 bytes; function 10h: 9 + byte count); 0 if none yet.
+		int Frame(byte[] b, int n)
+		{
+			if (!Modbus) return Array.IndexOf(b, (byte)'\n', 0, n) + 1;
+			int len = n > 6 && b[1] == 0x10 ? 9 + b[6] : 8;
+			return n >= len ? len : 0;
+		}
+
+		/// <summary>
+		/// MODBUS RTU answer to a request of Len bytes (functions 03 and 04 read registers; others get exception 1),
+		/// or null when the CRC is wrong or no module has that address.
+		/// </summary>
+		public byte[] ModbusAnswer(byte[] q, int Len)
+		{
+			Board b = this[q[0]];
+			if (b == null || !b.Online || Crc(q, Len - 2) != (q[Len - 2] | q[Len - 1] << 8)) return null;
+			int reg = q[2] << 8 | q[3], cnt = q[4] << 8 | q[5];
+			byte err = (byte)(q[1] != 3 && q[1] != 4 ? 1 : cnt < 1 || cnt > 125 ? 3 : 0);
+			byte[] a = new byte[5 + 2 * (err == 0 ? cnt : 0)];
+			ushort v;
+			for (int i = 0; i < cnt && err == 0; i++)
+				lock (b)
+					if (b.Register(reg + i, (DateTime.Now - Started).TotalSeconds, out v)) { a[3 + 2 * i] = (byte)(v >> 8); a[4 + 2 * i] = (byte)v; }
+					else err = 2;
+			if (err != 0) a = new byte[5];
+			a[0] = q[0];
+			a[1] = (byte)(err != 0 ? q[1] | 0x80 : q[1]);
+			a[2] = err != 0 ? err : (byte)(2 * cnt);
+			ushort c = Crc(a, a.Length - 2);
+			a[a.Length - 2] = (byte)c;
+			a[a.Length - 1] = (byte)(c >> 8);
+			return a;
+		}
+
+		public static ushort Crc(byte[] b, int Len)
+		{
+			int c = 0xFFFF;
+			for (int i = 0; i < Len; i++)
+			{
+				c ^= b[i];
+				for (int j = 0; j < 8; j++) c = (c & 1) != 0 ? c >> 1 ^ 0xA001 : c >> 1;
+			}
+			return (ushort)c;
 		}
 
 		/// <summary>The answer line to a request line, or null when no board answers.</summary>

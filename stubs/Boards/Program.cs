@@ -9,12 +9,12 @@ namespace Boards
 		{
 			if (args.Length < 1)
 			{
-				Console.Error.WriteLine("usage: Boards <pty path> [--boards " + BoardBus.DefaultSpec + "]");
+				Console.Error.WriteLine("usage: Boards <pty path> [--boards " + BoardBus.DefaultSpec + " | el4019:ADDR,...]");
 				return 1;
 			}
 			BoardBus bus = new BoardBus(args[0], args.Length > 2 && args[1] == "--boards" ? args[2] : null);
 			foreach (Board b in bus.Boards)
-				Console.WriteLine("board " + b.Address + ": type " + b.Type + (b.Type == 38 ? ", " + b.DInCount + " inputs, " + b.RelayCount + " relays" : ", 6 channels"));
+				Console.WriteLine("board " + b.Address + ": type " + b.Type + (b.Type == 38 ? ", " + b.DInCount + " inputs, " + b.RelayCount + " relays" : b.Type == 0x39 ? ", 8 channels, MODBUS RTU" : ", 6 channels"));
 			bus.Start();
 			string s;
 			while ((s = Console.ReadLine()) != null)

@@ -1,4 +1,4 @@
-// Stand-in for OpenNETCF.Net: the host's network adapters (System.Net.NetworkInformation).
+// Stand-in for OpenNETCF.Net: the host's network adapters (System.Net.NetworkInformation), set as the registry says.
 using System;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
@@ -51,6 +51,17 @@ namespace OpenNETCF.Net
 					Gateway = g.Address.ToString();
 					break;
 				}
+			// The device keeps the adapter's settings under HKLM\Comm\<name>\Parms\Tcpip and binds with them.
+			using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("comm\\" + Name + "\\Parms\\Tcpip"))
+			{
+				DhcpEnabled = Convert.ToInt32(key.GetValue("EnableDHCP", DhcpEnabled ? 1 : 0)) != 0;
+				if (!DhcpEnabled)
+				{
+					CurrentIpAddress = (string)key.GetValue("IpAddress", CurrentIpAddress);
+					CurrentSubnetMask = (string)key.GetValue("SubnetMask", CurrentSubnetMask);
+					Gateway = (string)key.GetValue("DefaultGateway", Gateway);
+				}
+			}
 		}
 	}
 

@@ -1,9 +1,10 @@
-/* Stand-in for Windows CE coredll.dll: the clock runs on the host clock plus an offset; the other calls do nothing and report success. */
+/* Stand-in for Windows CE coredll.dll: the clock runs on the host clock plus an offset; a reboot ends the program; the other calls do nothing and report success. */
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <sys/time.h>
 #include <time.h>
+#include <unistd.h>
 
 typedef struct {
 	uint16_t wYear, wMonth, wDayOfWeek, wDay, wHour, wMinute, wSecond, wMilliseconds;
@@ -88,8 +89,8 @@ uint32_t SetSystemMemoryDivision(uint32_t storePages) { return 0; }
 
 void *CreateWatchDogTimer(const uint16_t *name, uint32_t period, uint32_t wait, uint32_t action, uint32_t param, uint32_t flags) { return (void *)1; }
 
-/* ERROR_SUCCESS */
-uint32_t SetSystemPowerState(const char *state, uint32_t stateFlags, uint32_t options) { return 0; }
+/* Only "coldreboot" is asked for: the program ends as at power-off; starting it again is the power-on. */
+uint32_t SetSystemPowerState(const uint16_t *state, uint32_t stateFlags, uint32_t options) { _exit(0); }
 
 void *CreateFile(const char *name, uint32_t access, uint32_t share, uint32_t security, uint32_t disposition, uint32_t flags, int32_t templ) { return (void *)1; }
 

@@ -708,6 +708,7 @@ namespace Chart
             // below does the redraw. UniPen's colour is restored first because the frame is drawn
             // with it and DrawPenVal and FirstPaint change it.
             this.Refresh();
+            Graphik.FillRectangle(BackColor, ClientRectangle);
             if (Screen.ParentDevice.TypeOfScreenData == 0)
             {
                 UniPen.Color = CantColor;

@@ -2983,6 +2983,7 @@ namespace Chart
 
             // убираем весь бред с экрана
              this.Refresh();
+             Graphik.FillRectangle(BackColor, ClientRectangle);
 
             // обновляем ДП - ы
             if (Screen.Graphic.DiskrEnable == 1)

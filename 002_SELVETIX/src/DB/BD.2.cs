@@ -726,7 +726,7 @@ namespace DB
 					all += FI_array[i].Length;
 					// Progress is a percentage of the total size from GetSize, in integer
 					// arithmetic: 3 MB copied of 12 MB gives 25.
-					CopyValue = (byte)(System.Math.Round((float)(percent * all / Length)));
+					if(Length > 0) CopyValue = (byte)(System.Math.Round((float)(percent * all / Length)));
 				}
 				
 				System.IO.DirectoryInfo[] DI_array = copyFolder.GetDirectories();

@@ -60,6 +60,8 @@ namespace DrawingVALMETRA
             Rectangle scr = Screen.PrimaryScreen.Bounds;
             Buffer = new Bitmap(Math.Max(scr.Width, BaseControl.Width), Math.Max(scr.Height, BaseControl.Height));
             Holst = Graphics.FromImage(Buffer);
+            // as a window's surface, the bitmap starts in the control's background colour
+            Holst.Clear(BaseControl.BackColor);
             BaseControl.Paint += new PaintEventHandler(OnPaint);
         }
 
@@ -246,9 +248,12 @@ namespace DrawingVALMETRA
                 if (src.Width <= 0 || src.Height <= 0) return;
                 using (Bitmap part = Source.Buffer.Clone(src, Source.Buffer.PixelFormat))
                 {
+                    // libgdiplus clears all outside the image in SourceCopy mode, so it is clipped to it
+                    g.SetClip(new Rectangle(x + src.X - xSrc, y + src.Y - ySrc, src.Width, src.Height));
                     g.CompositingMode = CompositingMode.SourceCopy;
                     g.DrawImage(part, x + src.X - xSrc, y + src.Y - ySrc, src.Width, src.Height);
                     g.CompositingMode = CompositingMode.SourceOver;
+                    g.ResetClip();
                 }
             }, new Rectangle(x, y, Width, Height), 0, false);
         }

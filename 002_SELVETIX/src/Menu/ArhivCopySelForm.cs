@@ -138,6 +138,7 @@ namespace Menu
 			this.Controls.Add(this.label1);
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
+			this.StartPosition = FormStartPosition.Manual;
 			this.Text = "Выберите действие";
 			this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.MenuKeyDown);
 			this.Paint += new System.Windows.Forms.PaintEventHandler(this.DevProperties_Paint);
@@ -196,7 +197,7 @@ namespace Menu
 			{
 				SELVETIX.Variables.Constants_Enums.SetErrorEvent(null, new SELVETIX.ErrorEventArgs(SELVETIX.MainForm.MForm.Device.DataBase.LastErrorMsg, 0));
 				SELVETIX.MainForm.MForm.Message.Location = new System.Drawing.Point(228, 240);
-				SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.ErrorCaption, SELVETIX.MainForm.MForm.Device.DataBase.LastErrorMsg, 1);
+				SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.MainForm.MForm.Device.DataBase.LastErrorMsg, SELVETIX.Variables.Constants_Enums.ErrorCaption, 1);
 			}
 		
 			// Deleting the active archive re-initialises the database for the current project, so
@@ -355,11 +356,11 @@ namespace Menu
 									// followed by a yyMMddHHmmss stamp. The old-data variant puts
 									// '{' before the stamp, so the two kinds of copy go to
 									// separate folders.
-									this.USBDir = "Hard Disk\\ARHrep\\" + SELVETIX.MainForm.MForm.Device.Name + "\\" + (string)this.ParentForm.DirList[I] + "\\DB\\{" + SELVETIX.MainForm.MForm.Device.Now_Time.ToString("yyMMddHHmmss");
+									this.USBDir = "\\Hard Disk\\ARHrep\\" + SELVETIX.MainForm.MForm.Device.Name + "\\" + (string)this.ParentForm.DirList[I] + "\\DB\\{" + SELVETIX.MainForm.MForm.Device.Now_Time.ToString("yyMMddHHmmss");
 								}
 								else
 								{
-									this.USBDir = "Hard Disk\\ARHrep\\" + SELVETIX.MainForm.MForm.Device.Name + "\\" + (string)this.ParentForm.DirList[I] + "\\DB\\" + SELVETIX.MainForm.MForm.Device.Now_Time.ToString("yyMMddHHmmss");
+									this.USBDir = "\\Hard Disk\\ARHrep\\" + SELVETIX.MainForm.MForm.Device.Name + "\\" + (string)this.ParentForm.DirList[I] + "\\DB\\" + SELVETIX.MainForm.MForm.Device.Now_Time.ToString("yyMMddHHmmss");
 								}
 								
 								if (System.IO.Directory.Exists(this.USBDir))
@@ -470,7 +471,7 @@ namespace Menu
 				this.Hide();
 			}
 						
-			if (e.KeyCode == System.Windows.Forms.Keys.Print)	
+			if (e.KeyCode == System.Windows.Forms.Keys.PrintScreen)	
 			{
 				SELVETIX.MainForm.MForm.BitmapSave(true);
 			}

@@ -68,15 +68,16 @@ namespace Menu
             this.PercentLabel.Text = "0 %";
             this.PercentLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.ClientSize = new System.Drawing.Size(394, 73);
             this.ControlBox = false;
             this.Controls.Add(this.label2);
             this.Controls.Add(this.progressBar1);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.PercentLabel);
-            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.KeyPreview = true;
             this.Location = new System.Drawing.Point(200, 250);
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "FindMenuForm";

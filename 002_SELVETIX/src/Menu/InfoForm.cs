@@ -103,6 +103,7 @@ namespace Menu
 			this.ControlBox = false;
 			this.Controls.Add(this.InfoPanel);
 			this.Location = new System.Drawing.Point(250, 200);
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.InfoForm_KeyDown);

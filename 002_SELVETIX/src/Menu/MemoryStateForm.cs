@@ -131,7 +131,9 @@ public class MemoryStateForm : Form
    this.Controls.Add(this.ListCaption);
    this.MaximizeBox = false;
    this.MinimizeBox = false;
+   this.StartPosition = FormStartPosition.Manual;
    this.Text = "Копирование/удаление архивов";
+   this.KeyPreview = true;
    this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.AccessMenuForm_KeyDown);
    this.Paint += new System.Windows.Forms.PaintEventHandler(this.AccessMenuForm_Paint);
   }
@@ -194,7 +196,7 @@ public class MemoryStateForm : Form
        string[] sDir = Directory.GetDirectories(@"\Storage Card\DB");
        for(i=0;i<sDir.Length;i++)
        {
-        ind = sDir[i].LastIndexOf(@"\");
+        ind = sDir[i].LastIndexOfAny(@"\/".ToCharArray());
         // Keeps only the last path segment: "\Storage Card\DB\X1" becomes "X1".
         if(sDir[i].Length > ind + 1) sDir[i] = sDir[i].Substring(ind+1);
         // Folders whose name starts with '{' are never listed as archives.
@@ -228,7 +230,7 @@ public class MemoryStateForm : Form
       string[] sDir = Directory.GetDirectories(@"\Storage Card\Reports\" + SELVETIX.MainForm.MForm.Device.PrjName);
       for(i=0;i<sDir.Length;i++)
       {
-       ind = sDir[i].LastIndexOf(@"\");
+       ind = sDir[i].LastIndexOfAny(@"\/".ToCharArray());
        if(sDir[i].Length > ind + 1) Name = sDir[i] = sDir[i].Substring(ind+1);
        // Only folders whose name parses as a number (x == 0) are kept, as ints, so Sort orders
        // them numerically: 2 before 10.
@@ -295,11 +297,13 @@ public class MemoryStateForm : Form
    if(e.KeyCode == Keys.Up) 
    {
     if(ArhiveList.SelectedIndex > 0) ArhiveList.SelectedIndex--;
+    e.Handled = true;
     return;
    }
    if(e.KeyCode == Keys.Down) 
    {
     if(ArhiveList.SelectedIndex < ArhiveList.Items.Count - 1) ArhiveList.SelectedIndex++;
+    e.Handled = true;
     return;
    }
    if (e.KeyCode == Keys.Enter) 
@@ -329,7 +333,7 @@ public class MemoryStateForm : Form
 		if(!Directory.Exists(@"\Storage Card\Reports\" + SELVETIX.MainForm.MForm.Device.PrjName + @"\" + DirToSave.ToString()))
 		{
 		 SELVETIX.MainForm.MForm.Message.Location = new Point(228, 240);
-		 SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.WarningCaption, SELVETIX.Variables.Constants_Enums.ReportNotExistsText, (byte)1);
+		 SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.ReportNotExistsText, SELVETIX.Variables.Constants_Enums.WarningCaption, (byte)1);
 		 return;
 		}
         ReSaveOk = false;
@@ -386,7 +390,7 @@ public class MemoryStateForm : Form
          catch(Exception e2)
          {
           SELVETIX.MainForm.MForm.Message.Location = new Point(228, 240);
-          SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.WarningCaption, SELVETIX.Variables.Constants_Enums.ErrCopyText + " " + e2.Message, (byte)1);
+          SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.ErrCopyText + " " + e2.Message, SELVETIX.Variables.Constants_Enums.WarningCaption, (byte)1);
          }
         }
         else
@@ -401,21 +405,21 @@ public class MemoryStateForm : Form
           tmp += " Kb";
          }
          else tmp += " Byte";
-         SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.WarningCaption, SELVETIX.Variables.Constants_Enums.NoUSBflashSpaceText + tmp, (byte)1);
+         SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.NoUSBflashSpaceText + tmp, SELVETIX.Variables.Constants_Enums.WarningCaption, (byte)1);
         }
         SELVETIX.MainForm.MForm.InfoBox.Hide();
        }
        else
        {
         SELVETIX.MainForm.MForm.Message.Location = new Point(228, 240);
-        SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.WarningCaption, SELVETIX.Variables.Constants_Enums.NoUSBflashDiskText, (byte)1);
+        SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.NoUSBflashDiskText, SELVETIX.Variables.Constants_Enums.WarningCaption, (byte)1);
         return;
        }
       }
       catch(Exception e1)
       {
        SELVETIX.MainForm.MForm.Message.Location = new Point(228, 240);
-       SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.WarningCaption, "Ошибка! " + e1.Message, (byte)1);
+       SELVETIX.MainForm.MForm.Message.ShowDialog("Ошибка! " + e1.Message, SELVETIX.Variables.Constants_Enums.WarningCaption, (byte)1);
       }
      }
    }

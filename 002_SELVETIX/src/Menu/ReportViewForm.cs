@@ -176,7 +176,7 @@ namespace Menu
             // 
             this.PagCurLbl.Font = new System.Drawing.Font("Microsoft Sans Serif", (float)(8.25F), System.Drawing.FontStyle.Regular);
             this.PagCurLbl.Location = new System.Drawing.Point(4, 62);
-            this.PagCurLbl.Size = new System.Drawing.Size(78, 12);
+            this.PagCurLbl.Size = new System.Drawing.Size(78, 14);
             this.PagCurLbl.Text = "0";
             this.PagCurLbl.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -693,10 +693,13 @@ namespace Menu
                 if ((e.KeyCode == Keys.Escape) || (e.KeyCode == Keys.F8))
                 {
                     // The timer is stopped before the panel is hidden, so no tick redraws a hidden
-                    // panel. Clearing the hook stops further keys from being routed here.
+                    // panel. Clearing the hook stops further keys from being routed here; the menu
+                    // under the panel is drawn again.
                     this.timer1.Enabled = false;
                     this.Visible = false;
                     MForm.OnValmetraMenuKeyPressed = null;
+                    Application.DoEvents();
+                    MForm.NewMenu.menu.ReDraw();
                     return;
                 }
                 // Every key that does not return refreshes, which also reloads a stored page after

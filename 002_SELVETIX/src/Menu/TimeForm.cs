@@ -230,6 +230,7 @@ namespace Menu
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Text = "Установка даты и времени";
+			this.KeyPreview = true;
 			this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.TestsMenuForm_KeyDown);
 			this.Paint += new System.Windows.Forms.PaintEventHandler(this.TimeForm_Paint);
 

@@ -111,6 +111,7 @@ namespace Menu
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Text = "|";
+			this.KeyPreview = true;
 			this.KeyDown += new KeyEventHandler(TestsMenuForm_KeyDown);
 			this.Paint += new PaintEventHandler(TimeForm_Paint);
 		}

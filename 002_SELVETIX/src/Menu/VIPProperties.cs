@@ -411,7 +411,6 @@ namespace Menu {
       // VIPProperties
       // 
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
-      this.ClientSize = new System.Drawing.Size(282, 166);
       this.ControlBox = false;
       this.Controls.Add(this.pictureBox8);
       this.Controls.Add(this.KbdHookPanel);
@@ -437,6 +436,7 @@ namespace Menu {
       this.MinimizeBox = false;
       this.Name = "VIPProperties";
       this.Text = "Закрытые свойства (tab->mouse)";
+      this.ClientSize = new System.Drawing.Size(282, 166);
       this.Paint += new System.Windows.Forms.PaintEventHandler(this.DevProperties_Paint);
       this.GotFocus += new System.EventHandler(this.DevProperties_GotFocus);
       this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.MenuKeyDown);
@@ -624,6 +624,8 @@ namespace Menu {
               break;
             //-----------------------------
           }
+          // Без оконного менеджера (Mono) GotFocus после клавиатуры не приходит: значения перечитываются здесь
+          if (MenuWindows[CurrPunkt - 1] is VirtualKeyboardFullForm) { OnePaint = 0; Invalidate(); }
         }
       }
       if (e.KeyCode == Keys.Escape || e.KeyCode == Keys.Left)

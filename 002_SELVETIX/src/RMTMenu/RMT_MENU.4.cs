@@ -159,8 +159,8 @@ namespace RMTMenu
 				string[] strs = Directory.GetDirectories(Constants_Enums.ProjectsUSB + "\\");
 				for (int j = 0; j < strs.Length; j++)
 				{
-					// Keeps the text after the last backslash, e.g. "X\Prj\Line1" gives "Line1".
-					i = strs[j].LastIndexOf("\\");
+					// Keeps the text after the last separator, e.g. "X\Prj\Line1" gives "Line1".
+					i = strs[j].LastIndexOfAny(@"\/".ToCharArray());
 					if (strs[j].Length > (i + 1))
 					{
 						strs[j] = strs[j].Substring(i + 1);
@@ -236,9 +236,7 @@ namespace RMTMenu
 			ArrayList _prjs = new ArrayList();
 			string str = "";
 			panel.CanAdded = false;
-			// The last panel item is never hidden; only the entries before it are reused for
-			// folder names.
-			for (int i = 0; i < (panel.ItemsCount - 1); i++)
+			for (int i = 0; i < panel.ItemsCount; i++)
 			{
 				panel.GetItem(i).Visible = false;
 			}
@@ -250,7 +248,7 @@ namespace RMTMenu
 				string [] strs = Directory.GetDirectories(Constants_Enums.ProjectsUSB + "\\");
 				for (int j = 0; j < strs.Length; j++)
 				{
-                    idx = strs[j].LastIndexOf("\\");
+                    idx = strs[j].LastIndexOfAny(@"\/".ToCharArray());
                     if (strs[j].Length > (idx + 1))
                     {
                         str = strs[j].Substring(idx + 1);
@@ -495,8 +493,8 @@ namespace RMTMenu
 			{
 				panel.CanAdded = false;
 			}
-			// All entries except the last are cleared, so no stale user object stays reachable.
-			for (int i = 0; i < (panel.ItemsCount - 1); i++)
+			// All entries except the «Добавить» row are cleared, so no stale user object stays reachable.
+			for (int i = 0; i < (panel.ItemsCount - (panel.CanAdded ? 1 : 0)); i++)
 			{
 				panel.GetItem(i).Visible = false;
 				panel.GetItem(i).ItemObject = null;

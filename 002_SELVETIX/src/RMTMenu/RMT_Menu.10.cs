@@ -232,9 +232,8 @@ namespace RMTMenu
                         {
                             panel2.Position = SubMenuPositionEnum.Paging;
                             panel2.Numerical = true;
-                            // ZeroBased is set to false here and in the PVI data list. The event
-                            // and report data lists set only the "D" prefix and keep the panel's
-                            // default.
+                            // ZeroBased is set to false in every "D" data list, so rows are
+                            // numbered D1, D2 ... as the formula names them.
                             panel2.ZeroBased = false;
                             panel2.PrefixNumerical = "D";
                             // Relay data rows can be added through AddRelData while the properties
@@ -887,6 +886,7 @@ namespace RMTMenu
                             panel2.Position = SubMenuPositionEnum.Paging;
                             panel2.Numerical = true;
                             panel2.PrefixNumerical = "D";
+                            panel2.ZeroBased = false;
                             panel2.CanAddedFunc = new Menu_ExecuteItem_Handler(AddEventData);
                             panel2.CanAdded = true;
                             panel2.BeforeRedraw = new Menu_BeforeRedraw_Handler(BeforeRedrawEventDataListPanel);
@@ -969,6 +969,7 @@ namespace RMTMenu
                             panel2.Position = SubMenuPositionEnum.Paging;
                             panel2.Numerical = true;
                             panel2.PrefixNumerical = "D";
+                            panel2.ZeroBased = false;
                             panel2.CanAddedFunc = new Menu_ExecuteItem_Handler(AddReportData);
                             panel2.CanAdded = true;
                             panel2.BeforeRedraw = new Menu_BeforeRedraw_Handler(BeforeRedrawReportDataListPanel);

@@ -519,9 +519,9 @@ namespace RMTMenu
                 string[] PrjListArray = System.IO.Directory.GetDirectories(Constants_Enums.ProjectsStorage + "\\");
                 for (i = 0; i < PrjListArray.Length; i++)
                 {
-                    // Keeps the text after the last backslash, e.g. "...\\Prj1" gives "Prj1". A
+                    // Keeps the text after the last separator, e.g. "...\\Prj1" gives "Prj1". A
                     // path ending in a backslash is left whole.
-                    int j = PrjListArray[i].LastIndexOf("\\");
+                    int j = PrjListArray[i].LastIndexOfAny(@"\/".ToCharArray());
                     if (PrjListArray[i].Length > j + 1)
                     {
                         PrjListArray[i] = PrjListArray[i].Substring(j + 1);
@@ -594,8 +594,7 @@ namespace RMTMenu
             ArrayList PrjListArray = new ArrayList();
             string PrjName = "";
             panel.CanAdded = false;
-            // As in the peripheral list, the last item is never hidden.
-            for (int i = 0; i < panel.ItemsCount - 1; i++)
+            for (int i = 0; i < panel.ItemsCount; i++)
             {
                 panel.GetItem(i).Visible = false;
             }
@@ -606,7 +605,7 @@ namespace RMTMenu
                 string[] Array = System.IO.Directory.GetDirectories(Constants_Enums.ProjectsStorage + "\\");
                 for (int i = 0; i < Array.Length; i++)
                 {
-                    j = Array[i].LastIndexOf("\\");
+                    j = Array[i].LastIndexOfAny(@"\/".ToCharArray());
                     if (Array[i].Length > j + 1)
                     {
                         PrjName = Array[i].Substring(j + 1);

@@ -335,6 +335,7 @@ namespace RMTMenu
                     PenClass TargetPen = (PenClass)item.ItemObject;
 
                     SelectedPen.CopyTo(TargetPen);
+                    TargetPen.SaveSettings(false);
                 }
                 item.ParentPanel.RedrawIfIntersect(new System.Drawing.Rectangle(Message.Location.X, Message.Location.Y, Message.Size.Width, Message.Size.Height));
             }
@@ -472,18 +473,20 @@ namespace RMTMenu
 
         private void SetPenCalcFunc(String Func)
         {
-            //Проверить разбор функции, если ошибка, то выдать сообщение и установить пустую функцию:
+            //Проверить разбор функции, если ошибка, то выдать сообщение и вернуть прежнюю функцию:
             MenuVALMETRA.MenuItemClass item = PenPropertiesPanel.SelectedItem;
             PenClass ch = (PenClass)item.ParentPanel.ParentItem.ItemObject;
             bool eroor;
             // A decimal comma becomes a point before parsing, so "2,5*x" is stored as "2.5*x".
             Func = Func.Replace(',', '.');
-            ch.Set_Calc(Func);  //Установит пустую функцию, если ошибка в предложенной функции.
+            string OldCalc = ch.Get_Calc();
+            ch.Set_Calc(Func);
             // The function is evaluated once only to get the error flag; the result is thrown
-            // away. On error, Set_Calc has already set an empty function.
+            // away. On error the previous formula is put back.
             ch.Func.GetFuncResult(out eroor);
             if (eroor)
             {
+                ch.Set_Calc(OldCalc);
                 // The parser's LastError text is added to the message shown to the user.
                 this.Message.ShowDialog(Constants_Enums.ErrFuncText + ch.Func.LastError, Constants_Enums.WarningCaption, (byte)0x01);
                 PenPropertiesPanel.RedrawIfIntersect(new System.Drawing.Rectangle(Message.Location.X, Message.Location.Y, Message.Size.Width, Message.Size.Height));

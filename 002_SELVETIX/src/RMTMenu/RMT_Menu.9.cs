@@ -533,8 +533,9 @@ namespace RMTMenu
 
                     DataForCalcPanel.Numerical = true;
 
-                    // Rows in this list are numbered with the prefix "D".
+                    // Rows in this list are numbered with the prefix "D" from 1, as the formula names them.
                     DataForCalcPanel.PrefixNumerical = "D";
+                    DataForCalcPanel.ZeroBased = false;
 
                     DataForCalcPanel.CanAddedFunc = AddPenData;
                     DataForCalcPanel.CanAdded = true;

@@ -340,10 +340,8 @@ namespace RMTMenu
 	private void BeforeRedrawAccessPanel(SubMenuPanel panel)
 	{
 	    //
-	    for (int i = 0; i<panel.ItemsCount-1; i++)
+	    for (int i = 0; i<panel.ItemsCount; i++)
 	    {
-		// The reset stops one short of ItemsCount, so the panel's last item keeps its visibility
-		// and object.
 		panel.GetItem(i).Visible=false;
 		panel.GetItem(i).ItemObject=null;
 	    }

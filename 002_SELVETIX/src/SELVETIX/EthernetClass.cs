@@ -80,7 +80,6 @@ namespace SELVETIX
         {
             this.Device = Device;
             RefreshAdapterSettings();            
-            StartNewTcpListener();
         }
         private void SendMessage(string msg)
         {

@@ -81,7 +81,7 @@ namespace SELVETIX
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
             this.BackColor = System.Drawing.Color.White;
-            this.ClientSize = new System.Drawing.Size(640, 480);
+            this.ClientSize = new System.Drawing.Size(800, 600);
             this.ControlBox = false;
             this.Controls.Add(PMT59Label);
             this.Controls.Add(Pb59L1024);
@@ -92,6 +92,7 @@ namespace SELVETIX
             this.MinimizeBox = false;
             this.Name = "LogoForm";
             this.WindowState = FormWindowState.Maximized;
+            this.StartPosition = FormStartPosition.Manual;
             this.ResumeLayout(false);
 
         }

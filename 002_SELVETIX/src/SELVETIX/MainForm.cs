@@ -142,6 +142,8 @@ namespace SELVETIX
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+			// Без оконного менеджера (Mono) фокус не возвращается видимой форме после закрытия или скрытия другой
+			Application.Idle += delegate { Form top = this; foreach (Form f in Application.OpenForms) if (f.TopLevel && f.Visible) { if (f.ContainsFocus) return; top = f; } top.Focus(); };
 		}
 
 		/// <summary>
@@ -260,7 +262,7 @@ namespace SELVETIX
             this.label11.Font = new System.Drawing.Font("Microsoft Sans Serif", 8F, System.Drawing.FontStyle.Bold);
             this.label11.ForeColor = System.Drawing.Color.Black;
             this.label11.Location = new System.Drawing.Point(2, -1);
-            this.label11.Size = new System.Drawing.Size(78, 14);
+            this.label11.Size = new System.Drawing.Size(78, 16);
             this.label11.Text = "резерва нет";
             this.label11.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -277,7 +279,7 @@ namespace SELVETIX
             this.label10.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.5F, System.Drawing.FontStyle.Bold);
             this.label10.ForeColor = System.Drawing.Color.Black;
             this.label10.Location = new System.Drawing.Point(2, -1);
-            this.label10.Size = new System.Drawing.Size(54, 14);
+            this.label10.Size = new System.Drawing.Size(54, 16);
             this.label10.Text = "память";
             this.label10.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -294,7 +296,7 @@ namespace SELVETIX
             this.label9.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold);
             this.label9.ForeColor = System.Drawing.Color.Black;
             this.label9.Location = new System.Drawing.Point(2, -1);
-            this.label9.Size = new System.Drawing.Size(48, 14);
+            this.label9.Size = new System.Drawing.Size(48, 16);
             this.label9.Text = "АКК";
             this.label9.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -311,7 +313,7 @@ namespace SELVETIX
             this.label8.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.5F, System.Drawing.FontStyle.Bold);
             this.label8.ForeColor = System.Drawing.Color.Black;
             this.label8.Location = new System.Drawing.Point(2, -1);
-            this.label8.Size = new System.Drawing.Size(48, 14);
+            this.label8.Size = new System.Drawing.Size(48, 16);
             this.label8.Text = "резерв";
             this.label8.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -328,7 +330,7 @@ namespace SELVETIX
             this.label6.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold);
             this.label6.ForeColor = System.Drawing.Color.White;
             this.label6.Location = new System.Drawing.Point(6, -1);
-            this.label6.Size = new System.Drawing.Size(106, 14);
+            this.label6.Size = new System.Drawing.Size(106, 16);
             this.label6.Text = "-- АВАРИЯ --";
             this.label6.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -345,7 +347,7 @@ namespace SELVETIX
             this.label5.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold);
             this.label5.ForeColor = System.Drawing.Color.SpringGreen;
             this.label5.Location = new System.Drawing.Point(1, -1);
-            this.label5.Size = new System.Drawing.Size(10, 14);
+            this.label5.Size = new System.Drawing.Size(10, 16);
             this.label5.Text = "F";
             this.label5.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -362,7 +364,7 @@ namespace SELVETIX
             this.label4.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold);
             this.label4.ForeColor = System.Drawing.Color.LightSkyBlue;
             this.label4.Location = new System.Drawing.Point(2, -1);
-            this.label4.Size = new System.Drawing.Size(40, 14);
+            this.label4.Size = new System.Drawing.Size(40, 16);
             this.label4.Text = "REC";
             this.label4.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -379,7 +381,7 @@ namespace SELVETIX
             this.TestUstLbl.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold);
             this.TestUstLbl.ForeColor = System.Drawing.Color.Maroon;
             this.TestUstLbl.Location = new System.Drawing.Point(8, -2);
-            this.TestUstLbl.Size = new System.Drawing.Size(104, 14);
+            this.TestUstLbl.Size = new System.Drawing.Size(104, 16);
             this.TestUstLbl.Text = "тест уставок";
             this.TestUstLbl.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -396,7 +398,7 @@ namespace SELVETIX
             this.label1.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold);
             this.label1.ForeColor = System.Drawing.Color.Yellow;
             this.label1.Location = new System.Drawing.Point(6, -1);
-            this.label1.Size = new System.Drawing.Size(88, 14);
+            this.label1.Size = new System.Drawing.Size(88, 16);
             this.label1.Text = "АРХИВ";
             this.label1.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -418,7 +420,7 @@ namespace SELVETIX
             this.MainFormDateTimeLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold);
             this.MainFormDateTimeLabel.ForeColor = System.Drawing.Color.Gold;
             this.MainFormDateTimeLabel.Location = new System.Drawing.Point(624, 1);
-            this.MainFormDateTimeLabel.Size = new System.Drawing.Size(174, 14);
+            this.MainFormDateTimeLabel.Size = new System.Drawing.Size(174, 16);
             this.MainFormDateTimeLabel.Text = "02.05.2005   11:23:45";
             this.MainFormDateTimeLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -443,7 +445,7 @@ namespace SELVETIX
             this.EmulLbl.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Bold);
             this.EmulLbl.ForeColor = System.Drawing.Color.MediumBlue;
             this.EmulLbl.Location = new System.Drawing.Point(3, -2);
-            this.EmulLbl.Size = new System.Drawing.Size(159, 14);
+            this.EmulLbl.Size = new System.Drawing.Size(159, 16);
             this.EmulLbl.Text = "эмуляция каналов";
             this.EmulLbl.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -851,6 +853,7 @@ namespace SELVETIX
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.MainForm_KeyDown);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MainForm_MouseDown);
             this.Load += new System.EventHandler(this.MainForm_Load);
@@ -1557,6 +1560,12 @@ namespace SELVETIX
             catch
             {
             }
+        }
+        // Все клавиши идут в MainForm_KeyDown, даже когда фокус у дочерней формы графиков или кнопки
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            MainForm_KeyDown(this, new KeyEventArgs(keyData));
+            return true;
         }
         /// <summary>
         /// Keys are ignored while the form is hidden. In menu mode, an installed
@@ -2367,6 +2376,7 @@ namespace SELVETIX
             Logo = new LogoForm();
             Logo.Show();
             Logo.Refresh();
+            Application.DoEvents();
             StartForm.LoadLogAdd("Загрузка прибора...");
             StartForm.LoadLogAdd("Загрузка журналов и запуск обработчиков событий...");
             Constants_Enums.ErrorEvent += new VarERROREventHandler(MainForm.MForm.OnError);
@@ -2405,6 +2415,7 @@ namespace SELVETIX
             Logo = null;
             StartForm.Show();
             StartForm.Refresh();
+            Application.DoEvents();
             StartForm.LoadLogAdd("Система сообщений");
             Message = new MessageForm();
             StartForm.LoadLogAdd("Доступ и пароли");
@@ -2417,6 +2428,8 @@ namespace SELVETIX
             // A default project is saved at once under the name "New project".
             if (Device.PrjName == Constants_Enums.DefaultPrjName)
             {
+                // Шаблон для «Создать новую конфигурацию»: заводские настройки, если его нет
+                if (!System.IO.Directory.Exists(Constants_Enums.PrjDir + Constants_Enums.DefaultPrjName)) Device.SaveProject(Constants_Enums.DefaultPrjName, true, true);
                 Device.SaveProject("New project", true, false);
             }
             StartForm.LoadLogAdd("Загрузка конфигурации. Выполнено.");

@@ -103,6 +103,7 @@ namespace SELVETIX
             this.Controls.Add(this.YesBtn);
             this.Controls.Add(this.LabelText);
             this.Location = new System.Drawing.Point(255, 230);
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Text = "|";

@@ -44,8 +44,8 @@ namespace SELVETIX
     /// Serial port of the device. The internal port (PortType false) is the master of the boards:
     /// parcels ":addr;cmd;data;" out, answers "!addr;data;" back, each line ended by CR LF. The
     /// external port (PortType true) answers an outside master in the same ASCII protocol or in
-    /// MODBUS RTU, or polls external modules as a MODBUS RTU master. Hex numbers are written most
-    /// significant byte first.
+    /// MODBUS RTU, or polls external modules as a MODBUS RTU master. Numbers travel as the hex of
+    /// their bytes in memory order, least significant first.
     /// </summary>
     public class COM_port
     {

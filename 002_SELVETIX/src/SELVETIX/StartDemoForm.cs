@@ -100,7 +100,7 @@ namespace SELVETIX
 
       this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
       this.BackColor = System.Drawing.Color.White;
-      this.ClientSize = new System.Drawing.Size(794, 594);
+      this.ClientSize = new System.Drawing.Size(800, 600);
       this.ControlBox = false;
       this.Controls.Add(this.panel1);
       this.Controls.Add(this.pictureBoxEx1);
@@ -111,6 +111,7 @@ namespace SELVETIX
       this.MaximizeBox = false;
       this.MinimizeBox = false;
       this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
+      this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
       this.Load += new System.EventHandler(this.StartDemoForm_Load);
     }
 

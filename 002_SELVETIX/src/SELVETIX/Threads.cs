@@ -626,7 +626,7 @@ namespace SELVETIX
                 ItsAlive = true;
             public static int
                 SpeedPeriod = 50,
-                TestUstSpeed = Int32.MaxValue;
+                TestUstSpeed = 6;           // проходов между шагами теста уставок (1..6, клавиши Вверх/Вниз)
 
             /// <summary>
             /// There is one pass every SpeedPeriod (50 ms) plus the work time. Each task runs on
@@ -692,9 +692,6 @@ namespace SELVETIX
                         #region Задание уставок
 
                         testUstCount++;
-                        // TestUstSpeed defaults to Int32.MaxValue, so unless the value is lowered,
-                        // setpoint emulation waits about 2^31 passes, which is over three years at
-                        // 50 ms.
                         if (testUstCount >= TestUstSpeed)
                         {
                             testUstCount = 0;

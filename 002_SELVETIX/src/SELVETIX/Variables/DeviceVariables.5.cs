@@ -860,7 +860,7 @@ namespace SELVETIX.Variables
                             arri.Clear();
                             for (pi = 0; pi < nUser; pi++)
                             {
-                                b = sUser[pi].LastIndexOf(@"\");
+                                b = sUser[pi].LastIndexOfAny(@"\/".ToCharArray());
                                 if (sUser[pi].Length > b + 1)
                                 {
                                     sUser[pi] = sUser[pi].Substring(b + 1);

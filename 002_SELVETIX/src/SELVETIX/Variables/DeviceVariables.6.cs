@@ -475,7 +475,7 @@ namespace SELVETIX.Variables
                                 // Only the last path segment is kept. The folder name must be an
                                 // integer, and it becomes the item's Index. Folders with
                                 // non-numeric names are counted as errors and skipped.
-                                tmpi = dirs[L].LastIndexOf(@"\");
+                                tmpi = dirs[L].LastIndexOfAny(@"\/".ToCharArray());
                                 if (dirs[L].Length > (tmpi + 1)) dirs[L] = dirs[L].Substring(tmpi + 1);
                                 tmpstr = dirs[L];
                                 tmpi = StrToInt(tmpstr, out tmpb);
@@ -517,7 +517,7 @@ namespace SELVETIX.Variables
                             indxs.Clear();
                             for (L = 0; L < penCount; L++)
                             {
-                                tmpi = dirs[L].LastIndexOf(@"\");
+                                tmpi = dirs[L].LastIndexOfAny(@"\/".ToCharArray());
                                 if (dirs[L].Length > (tmpi + 1)) dirs[L] = dirs[L].Substring(tmpi + 1);
                                 tmpstr = dirs[L];
                                 tmpi = StrToInt(tmpstr, out tmpb);
@@ -565,7 +565,7 @@ namespace SELVETIX.Variables
                             indxs.Clear();
                             for (L = 0; L < EventCount; L++)
                             {
-                                tmpi = dirs[L].LastIndexOf(@"\");
+                                tmpi = dirs[L].LastIndexOfAny(@"\/".ToCharArray());
                                 if (dirs[L].Length > (tmpi + 1)) dirs[L] = dirs[L].Substring(tmpi + 1);
                                 tmpstr = dirs[L];
                                 tmpi = StrToInt(tmpstr, out tmpb);
@@ -625,7 +625,7 @@ namespace SELVETIX.Variables
                             indxs.Clear();
                             for (L = 0; L < ReportCount; L++)
                             {
-                                tmpi = dirs[L].LastIndexOf(@"\");
+                                tmpi = dirs[L].LastIndexOfAny(@"\/".ToCharArray());
                                 if (dirs[L].Length > (tmpi + 1)) dirs[L] = dirs[L].Substring(tmpi + 1);
                                 tmpstr = dirs[L];
                                 tmpi = StrToInt(tmpstr, out tmpb);
@@ -665,7 +665,7 @@ namespace SELVETIX.Variables
                             indxs.Clear();
                             for (L = 0; L < ScreenCount; L++)
                             {
-                                tmpi = dirs[L].LastIndexOf(@"\");
+                                tmpi = dirs[L].LastIndexOfAny(@"\/".ToCharArray());
                                 if (dirs[L].Length > (tmpi + 1)) dirs[L] = dirs[L].Substring(tmpi + 1);
                                 tmpstr = dirs[L];
                                 tmpi = StrToInt(tmpstr, out tmpb);

@@ -3,20 +3,19 @@ using System;
 namespace SELVETIX.Variables
 {
 	/// <summary>
-	/// Карта регистров MODBUS прибора. Чтение - функции 03 и 04, запись - 06 и 10:
+	/// Карта регистров MODBUS прибора (та же, по которой прибор сам опрашивает модули РМТ). Чтение - функции 03 и 04, запись - 06 и 10:
 	/// 1024 - тип прибора (только чтение);
 	/// 1033 - скорость внешнего СОМ-порта, индекс ComSpeed + 1;
-	/// 1296 + 4*n - перо n: значение float ABCD (2 регистра), состояние, резерв (только чтение);
-	/// 4096 + 40*n + 2*u - уставка u пера n: значение float ABCD (2 регистра, пишутся парой функцией 10).
+	/// 1296 + 4*n - перо n: значение float ABCD (2 регистра), состояние, резерв (только чтение).
 	/// </summary>
 	public partial class DeviceVariables
 	{
 		//--------------------------------------------------------------------
 		// ответ на запрос MODBUS TCP (заголовок 6 байт, адрес, функция, данные)
-		public unsafe byte[] ModbusTcpAnswer(byte[] Data)
+		public byte[] ModbusTcpAnswer(byte[] Data)
 		{
 			if (Data.Length < 12) return SetMODBUSerror(Data, 3);
-			int Reg = (Data[8] << 8) | Data[9], Cnt = (Data[10] << 8) | Data[11], i, pos;
+			int Reg = (Data[8] << 8) | Data[9], Cnt = (Data[10] << 8) | Data[11], i;
 			ushort v = 0;
 			byte[] Ans;
 			lock (Pen.SyncRoot)
@@ -37,28 +36,12 @@ namespace SELVETIX.Variables
 						break;
 					case 0x06:
 					case 0x10:
-						if (Data[7] == 0x06) { Cnt = 1; pos = 10; }
-						else pos = 13;
-						if (Cnt < 1 || Data.Length < pos + 2 * Cnt) return SetMODBUSerror(Data, 3);
-						// первый проход проверяет все регистры, второй записывает
-						for (int pass = 0; pass < 2; pass++)
-							for (i = 0; i < Cnt; i++)
-							{
-								v = (ushort)((Data[pos + 2 * i] << 8) | Data[pos + 2 * i + 1]);
-								PenClass.UstClass ust = UstOfModbusReg(Reg + i);
-								if (Reg + i == 1033)
-								{
-									if (v < 1 || v > Constants_Enums.ComSpeed.Length) return SetMODBUSerror(Data, 3);
-									if (pass == 1) Set_OutCOM_BaudRate((byte)(v - 1));
-								}
-								else if (ust != null && (Reg + i) % 2 == 0 && i + 1 < Cnt)
-								{
-									if (pass == 1)
-										fixed (byte* p = &Data[pos + 2 * i]) ust.Set_Value(MassToFloat(p).ToString());
-									i++;
-								}
-								else return SetMODBUSerror(Data, 2);
-							}
+						// писать можно только регистр 1033
+						if (Reg != 1033 || (Data[7] == 0x10 && Cnt != 1)) return SetMODBUSerror(Data, 2);
+						i = Data[7] == 0x06 ? 10 : 13;
+						v = (ushort)((Data[i] << 8) | Data[i + 1]);
+						if (v < 1 || v > Constants_Enums.ComSpeed.Length) return SetMODBUSerror(Data, 3);
+						Set_OutCOM_BaudRate((byte)(v - 1));
 						Ans = new byte[12];
 						Array.Copy(Data, 8, Ans, 8, 4);
 						break;
@@ -77,32 +60,18 @@ namespace SELVETIX.Variables
 		// значение регистра MODBUS; false - такого регистра нет
 		private bool GetModbusReg(int Reg, ref ushort Val)
 		{
-			byte[] f;
 			if (Reg == 1024) { Val = Type; return true; }
 			if (Reg == 1033) { Val = (ushort)(OutCOM_BaudRate + 1); return true; }
-			if (Reg >= 1296 && Reg < 1296 + 4 * Pen.Count)
+			if (Reg < 1296 || Reg >= 1296 + 4 * Pen.Count) return false;
+			PenClass pn = (PenClass)Pen[(Reg - 1296) / 4];
+			switch ((Reg - 1296) % 4)
 			{
-				PenClass pn = (PenClass)Pen[(Reg - 1296) / 4];
-				switch ((Reg - 1296) % 4)
-				{
-					case 2: Val = pn.cError; return true;
-					case 3: Val = 0; return true;
-				}
-				f = FloatToMass((float)pn.tValue);
+				case 2: Val = pn.cError; return true;
+				case 3: Val = 0; return true;
 			}
-			else if (UstOfModbusReg(Reg) != null) f = FloatToMass((float)UstOfModbusReg(Reg).Value);
-			else return false;
+			byte[] f = FloatToMass((float)pn.tValue);
 			Val = (ushort)((f[2 * (Reg % 2)] << 8) | f[2 * (Reg % 2) + 1]);
 			return true;
-		}
-
-		// уставка, значение которой лежит в регистре Reg, или null
-		private PenClass.UstClass UstOfModbusReg(int Reg)
-		{
-			if (Reg < 4096 || (Reg - 4096) / 40 >= Pen.Count) return null;
-			PenClass pn = (PenClass)Pen[(Reg - 4096) / 40];
-			if ((Reg - 4096) % 40 / 2 >= pn.Ust.Count) return null;
-			return (PenClass.UstClass)pn.Ust[(Reg - 4096) % 40 / 2];
 		}
 	}
 }

@@ -326,7 +326,7 @@ namespace SELVETIX.Variables
                             {
                                 // Keeps only the folder name so it can be compared with the
                                 // number.
-                                z= a[t].LastIndexOf("\\");
+                                z= a[t].LastIndexOfAny(@"\/".ToCharArray());
                                 if (a[t].Length > z + 1)
                                 {
                                     a[t] = a[t].Substring(z + 1);

@@ -94,6 +94,7 @@ namespace SELVETIX.Variables
 		public bool grafMinVal_new;									//Флаг - MinVal обновлено на кривой
 		public double MaxVar;										//Макс. изменение значения за цикл опроса
 		public byte MaxSkip;										//Макс. число пропущенных значений
+		byte SkipCount;												//Пропущено значений подряд
 		
 	
 		//Уставки пера
@@ -941,6 +942,14 @@ namespace SELVETIX.Variables
 					}
 					else									//Вычисление успешно
 					{
+						// Скачок больше MaxVar за цикл опроса пропускается, но не более MaxSkip раз подряд
+						if ((State == 0) && (MaxVar > 0) && (Math.Abs(tmp - pValue) > MaxVar) && (SkipCount < MaxSkip))
+						{
+							SkipCount++;
+							tmp = pValue;
+						}
+						else
+							SkipCount = 0;
 						// Clearing the error first lets a recovered value count toward min/max
 						// straight away.
 						cError = 0;
@@ -1231,7 +1240,7 @@ namespace SELVETIX.Variables
                             TmpStrings.Clear();
                             for (ik = 0; ik < Count; ik++)
                             {
-                                j = mas[ik].LastIndexOf("\\");
+                                j = mas[ik].LastIndexOfAny(@"\/".ToCharArray());
                                 if (mas[ik].Length > j + 1)
                                 {
                                     mas[ik] = mas[ik].Substring(j + 1);
@@ -1268,7 +1277,7 @@ namespace SELVETIX.Variables
                             TmpStrings.Clear();
                             for (ik = 0; ik < Count; ik++)
                             {
-                                j = mas[ik].LastIndexOf("\\");
+                                j = mas[ik].LastIndexOfAny(@"\/".ToCharArray());
                                 if (mas[ik].Length > j + 1)
                                 {
                                     mas[ik] = mas[ik].Substring(j + 1);
@@ -1421,7 +1430,7 @@ namespace SELVETIX.Variables
                         {
                             for (ik = 0; ik < res1; ik++)
                             {
-                                slash = mas[ik].LastIndexOf("\\");
+                                slash = mas[ik].LastIndexOfAny(@"\/".ToCharArray());
                                 if (mas[ik].Length > slash + 1)
                                 {
                                     mas[ik] = mas[ik].Substring(slash + 1);
@@ -1487,6 +1496,8 @@ namespace SELVETIX.Variables
             Dest.zn = zn;
             Dest.MaxVal = MaxVal;
             Dest.MinVal = MinVal;
+            Dest.MaxVar = MaxVar;
+            Dest.MaxSkip = MaxSkip;
             Dest.GMode = GMode;
             Dest.ArchivationEnable = ArchivationEnable;
             Dest.Period = Period;
@@ -1640,7 +1651,7 @@ namespace SELVETIX.Variables
             public bool gistValue_new = false;									//Флаг - Value обновлено в гистограме
             public bool grafValue_new = false;									//Флаг - Value обновлено в кривой
             public double Gister = 5;											//Гистерезис срабатывания уставки
-            public byte Type = 0;												//Тип уставки (0-не вычислять; 1-по нижнему пределу; 2-по верхнему пределу)
+            public byte Type = 0;												//Тип уставки (0-не вычислять; 1-по верхнему пределу; 2-по нижнему пределу)
             public bool gistType_new = false;									//Флаг - Type обновлено в гистограме
             public bool grafType_new = false;									//Флаг - Type обновлено в кривой
             public byte Major = 0;												//Мажоритарная логика срабатывания уставки
@@ -2136,7 +2147,7 @@ namespace SELVETIX.Variables
             //---
             public double Value = 10;                                           //Порог для тренда
             //---
-            public byte Type = 0;												//Тип тренда (0-не вычислять; 1-по нижнему пределу; 2-по верхнему пределу)
+            public byte Type = 0;												//Тип тренда (0-не вычислять; 1-по скорости роста; 2-по скорости падения)
             public int TimeTrend = 30;											//Время вычисления тренда (в сек.)
             /// <summary>
             /// tPointPeriod is reset whenever a new window starts, that is, when tTimeCounter is 0.

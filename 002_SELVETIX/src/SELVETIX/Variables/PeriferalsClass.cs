@@ -1216,7 +1216,7 @@ namespace SELVETIX.Variables
 								{
 									for(int i=0;i<count;i++)
 									{
-										ind=dirs[i].LastIndexOf("\\");
+										ind=dirs[i].LastIndexOfAny(@"\/".ToCharArray());
 										if(dirs[i].Length>ind+1)
 											dirs[i]=dirs[i].Substring(ind+1);
 									}
@@ -1892,7 +1892,7 @@ namespace SELVETIX.Variables
 							ar.Clear();
 							for(int i=0;i<count;i++)
 							{
-								ichain=dirs[i].LastIndexOf("\\");
+								ichain=dirs[i].LastIndexOfAny(@"\/".ToCharArray());
 								if(dirs[i].Length>ichain+1)
 									dirs[i]=dirs[i].Substring(ichain+1);
 								// Channel folders whose names are not numbers are skipped. The

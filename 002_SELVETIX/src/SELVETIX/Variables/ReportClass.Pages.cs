@@ -47,10 +47,12 @@ namespace SELVETIX.Variables
 
 		/// <summary>
 		/// записывает текущую страницу отчёта: NewPage - в новую страницу в конце файла, иначе
-		/// поверх последней. После MaxPageCount страниц удаляется самая старая.
+		/// поверх последней. После MaxPageCount страниц удаляется самая старая. Без открытой
+		/// страницы (onEvent равно offEvent) поверх последней не пишется ничего.
 		/// </summary>
 		public bool SaveReport(bool NewPage)
 		{
+			if (!NewPage&&onEvent==offEvent) return true;
 			string settingsfile="\\Storage Card\\Reports\\"+ParentDevice.PrjName+"\\"+Index.ToString();
 			FileStream fs=null;
 			lock(this){

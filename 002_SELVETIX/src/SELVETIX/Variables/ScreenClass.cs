@@ -655,7 +655,7 @@ namespace SELVETIX.Variables
 						{
 							for (int i = 0; i < k2; i++)
 							{
-								k1 = dirs[i].LastIndexOf("\\");
+								k1 = dirs[i].LastIndexOfAny(@"\/".ToCharArray());
 								// Keeps only the last path segment, the folder name, for comparing
 								// with the order numbers.
 								if (dirs[i].Length > k1 + 1) dirs[i] = dirs[i].Substring(k1 + 1);
