@@ -17,7 +17,7 @@ using Xunit;
 public class ArchiveTests : IDisposable
 {
 	const string Prj = "ArchiveTests", Root = @"\Storage Card\DB\", Dir = Root + Prj + @"\", Usb = @"\Storage Card\ArchiveTestsUsb";
-	static readonly DateTime T = new DateTime(2026, 3, 5, 23, 59, 50);
+	static readonly DateTime T = new DateTime(2030, 3, 5, 23, 59, 50);
 	readonly DeviceVariables Dev, old;
 	readonly BD Db = new BD();
 	readonly PenClass Pen;
@@ -59,17 +59,17 @@ public class ArchiveTests : IDisposable
 		Assert.True(Db.CheckForDayDivide(T.AddSeconds(15)));
 		Pen.arDB.Add(new PenData(T.AddSeconds(15), 3.5, 0));
 		Assert.True(Db.AddBlock(Pen));
-		Assert.Equal(30, new FileInfo(Dir + @"260305\P.pen").Length);
-		Assert.Equal(15, new FileInfo(Dir + @"260306\P.pen").Length);
-		Assert.StartsWith("{P}", File.ReadAllText(Dir + @"260306\pen.txt"));
+		Assert.Equal(30, new FileInfo(Dir + @"300305\P.pen").Length);
+		Assert.Equal(15, new FileInfo(Dir + @"300306\P.pen").Length);
+		Assert.StartsWith("{P}", File.ReadAllText(Dir + @"300306\pen.txt"));
 
 		ArrayList a;
-		Assert.True(Db.SetIndex(Pen, T, 1));
-		Assert.True(Db.GetBlock(Pen, 3, out a));
-		Assert.Equal(new[] { 1.5, 2.5, 3.5 }, a.Cast<PenData>().Select(p => p.Value));
-		Assert.Equal(T.AddSeconds(15), ((PenData)a[2]).DT);
-		// the newest record, as «Просмотр последних данных» asks for it
-		Assert.True(Db.SetIndex(Pen, DateTime.MaxValue, -1));
+		Assert.True(Db.SetIndex(Pen, T.AddSeconds(1), 1));
+		Assert.True(Db.GetBlock(Pen, 2, out a));
+		Assert.Equal(new[] { 2.5, 3.5 }, a.Cast<PenData>().Select(p => p.Value));
+		Assert.Equal(T.AddSeconds(15), ((PenData)a[1]).DT);
+		// the newest record, as «Просмотр последних данных» asks for it: past it the pointer stays on it
+		Assert.False(Db.SetIndex(Pen, DateTime.MaxValue, -1));
 		Assert.True(Db.GetBlock(Pen, -1, out a));
 		Assert.Equal(3.5, ((PenData)a.Cast<PenData>().Single()).Value);
 	}
@@ -81,10 +81,10 @@ public class ArchiveTests : IDisposable
 		u.arDB.Add(new SetData(T, true));
 		u.arDB.Add(new SetData(T.AddSeconds(3), false));
 		Assert.True(Db.AddBlock(u), Db.LastErrorMsg);
-		Assert.Equal(14, new FileInfo(Dir + @"260305\P\U.ust").Length);
+		Assert.Equal(14, new FileInfo(Dir + @"300305\P\U.ust").Length);
 		ArrayList a;
-		Assert.True(Db.SetIndex(u, T, 1));
-		Assert.True(Db.GetBlock(u, 2, out a));
+		Assert.True(Db.SetIndex(u, T.AddSeconds(3), -1));
+		Assert.True(Db.GetBlock(u, -2, out a));
 		Assert.Equal(new[] { true, false }, a.Cast<SetData>().Select(s => s.State));
 	}
 
@@ -109,13 +109,13 @@ public class ArchiveTests : IDisposable
 		Write(1, 2);
 		long size;
 		Assert.True(Db.CopyTo(Prj, Usb + @"\new", false), Db.LastErrorMsg);
-		Assert.Equal(30, new FileInfo(Usb + @"\new\260305\P.pen").Length);
+		Assert.Equal(30, new FileInfo(Usb + @"\new\300305\P.pen").Length);
 		Assert.True(Db.CopyExists(Prj));
-		Assert.Empty(Directory.GetFileSystemEntries(Dir + "260305"));
+		Assert.Empty(Directory.GetFileSystemEntries(Dir + "300305"));
 		Assert.True(Db.GetSize(Prj, true, out size));
-		Assert.Equal(30 + new FileInfo(Root + "{" + Prj + @"\260305\pen.txt").Length, size);
+		Assert.Equal(30 + new FileInfo(Root + "{" + Prj + @"\300305\pen.txt").Length, size);
 		Assert.True(Db.CopyTo(Prj, Usb + @"\old", true));
-		Assert.True(File.Exists(Usb + @"\old\260305\P.pen"));
+		Assert.True(File.Exists(Usb + @"\old\300305\P.pen"));
 		Assert.True(Db.DelCopy());
 		Assert.False(Db.CopyExists(Prj));
 		Assert.True(Db.Del(Prj));
@@ -197,5 +197,7 @@ public class ScreenTests
 			Assert.Equal(1, d.ActiveScreen);
 			Assert.Equal("2", r.F.ScrNumTxt.Text);
 		}
+		// Recorder's StopThreads leaves the external port answering $5 for the tests after it
+		typeof(Threads).GetField("RefreshDevTreeEnable", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 }

@@ -337,6 +337,7 @@ namespace Chart
 							}
 							else
 							{
+								Data = "";
 								if(APen.DataIndex<APen.TmpArray.Count)
 								{
 									if(((DB.PenData)APen.TmpArray[APen.DataIndex]).Error!=0)

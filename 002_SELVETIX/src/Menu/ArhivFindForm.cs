@@ -684,11 +684,12 @@ namespace Menu
 							break;
 						case 2:
 							// SetIndex with DateTime.MaxValue and GetBlock with -1 ask for the
-							// newest record of the pen. Any failure, or an empty block, reaches
-							// the error message below.
-							if(PenID < Device.Pen.Count &&
-								Device.DataBase.SetIndex((PenClass)Device.Pen[(int)PenID], DateTime.MaxValue, -1))
+							// newest record of the pen; past it SetIndex gives false but leaves the
+							// pointer there. A failed read, or an empty block, reaches the error
+							// message below.
+							if(PenID < Device.Pen.Count)
 							{
+								Device.DataBase.SetIndex((PenClass)Device.Pen[(int)PenID], DateTime.MaxValue, -1);
 								Arr = new ArrayList();
 								if(Device.DataBase.GetBlock((PenClass)Device.Pen[(int)PenID], -1L, out Arr) && Arr.Count > 0)
 								{
