@@ -197,7 +197,5 @@ public class ScreenTests
 			Assert.Equal(1, d.ActiveScreen);
 			Assert.Equal("2", r.F.ScrNumTxt.Text);
 		}
-		// Recorder's StopThreads leaves the external port answering $5 for the tests after it
-		typeof(Threads).GetField("RefreshDevTreeEnable", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 }

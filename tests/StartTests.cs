@@ -50,6 +50,8 @@ public class Recorder : IDisposable
 		if (run.IsAlive) { F.Invoke((MethodInvoker)Application.Exit); run.Join(20000); }
 		Threads.StopThreads();
 		Threads.StopWatchDog();
+		// StopThreads leaves the external port answering $5 until a start; the next test's program starts fresh
+		typeof(Threads).GetField("RefreshDevTreeEnable", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Constants_Enums.ErrorEvent -= F.OnError;
 		Constants_Enums.EVENTEvent -= F.OnEvent;
 		MainForm.MForm = old;
