@@ -24,12 +24,7 @@ public class ArchiveTests : IDisposable
 
 	public ArchiveTests()
 	{
-		lock (typeof(MainForm))
-			if (MainForm.MForm == null)
-			{
-				MainForm.MForm = new MainForm();
-				MainForm.MForm.StartForm = new StartDemoForm();
-			}
+		Recorder.Window();
 		old = MainForm.MForm.Device;
 		MainForm.MForm.Device = Dev = new DeviceVariables();
 		Dev.PrjName = Prj;

@@ -40,7 +40,7 @@ public class BoardsTests : IDisposable
 		Bus = new BoardBus(Dir + "/board0", boards) { Log = Log };
 		Bus.Start();
 		if (modules != null) new BoardBus(Dir + "/host1", modules).Start();
-		if (MainForm.MForm == null || MainForm.MForm.StartForm == null) { MainForm.MForm = new MainForm(); MainForm.MForm.StartForm = new StartDemoForm(); }
+		Recorder.Window();
 		Environment.SetEnvironmentVariable("SELVETIX_COM0", Dir + "/com0");
 		Environment.SetEnvironmentVariable("SELVETIX_COM1", Dir + "/com1");
 		DeviceVariables d = new DeviceVariables();

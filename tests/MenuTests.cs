@@ -23,12 +23,7 @@ public class MenuTests : IDisposable
 
 	static DeviceVariables NewDevice()
 	{
-		lock (typeof(MainForm))
-			if (MainForm.MForm == null)
-			{
-				MainForm.MForm = new MainForm();
-				MainForm.MForm.StartForm = new StartDemoForm();
-			}
+		Recorder.Window();
 		Directory.CreateDirectory(Prj);
 		MainForm.MForm.AccessC = new Identify_User_class();
 		return new DeviceVariables();

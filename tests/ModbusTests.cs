@@ -12,12 +12,7 @@ public class ModbusTests : IDisposable
 
 	static DeviceVariables NewDevice()
 	{
-		lock (typeof(MainForm))
-			if (MainForm.MForm == null)
-			{
-				MainForm.MForm = new MainForm();
-				MainForm.MForm.StartForm = new StartDemoForm();
-			}
+		Recorder.Window();
 		DeviceVariables d = new DeviceVariables();
 		MainForm.MForm.Device = d;
 		d.EventObject = new DPenClass(d);

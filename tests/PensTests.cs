@@ -15,12 +15,7 @@ public class PensTests : IDisposable
 
 	public PensTests()
 	{
-		lock (typeof(MainForm))
-			if (MainForm.MForm == null)
-			{
-				MainForm.MForm = new MainForm();
-				MainForm.MForm.StartForm = new StartDemoForm();
-			}
+		Recorder.Window();
 		old = MainForm.MForm.Device;
 		MainForm.MForm.Device = Dev = new DeviceVariables();
 		Dev.PrjName = Prj;

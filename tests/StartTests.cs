@@ -58,6 +58,17 @@ public class Recorder : IDisposable
 		Clean();
 	}
 
+	// a main window without a start, for the tests that use the program's classes alone
+	public static void Window()
+	{
+		lock (typeof(MainForm))
+			if (MainForm.MForm == null || MainForm.MForm.StartForm == null)
+			{
+				MainForm.MForm = new MainForm();
+				MainForm.MForm.StartForm = new StartDemoForm();
+			}
+	}
+
 	public static void Clean()
 	{
 		foreach (string d in new[] { "Projects", "Logs", "DB" })
