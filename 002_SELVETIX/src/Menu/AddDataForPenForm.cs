@@ -72,17 +72,18 @@ namespace Menu
             // AddDataForPenForm
             // 
             AutoScaleMode = AutoScaleMode.Inherit;
+            FormBorderStyle = FormBorderStyle.FixedToolWindow;
             ClientSize = new System.Drawing.Size(363, 224);
             ControlBox = false;
             Controls.Add(label2);
             Controls.Add(ChanList);
             Controls.Add(label1);
             Controls.Add(DevList);
-            FormBorderStyle = FormBorderStyle.FixedToolWindow;
             KeyPreview = true;
             MaximizeBox = false;
             MinimizeBox = false;
             Name = "AddDataForPenForm";
+            StartPosition = FormStartPosition.Manual;
             Text = "Выбор канала";
             Paint += new PaintEventHandler(AccessMenuForm_Paint);
             KeyDown += new KeyEventHandler(AccessMenuForm_KeyDown);
@@ -159,6 +160,7 @@ namespace Menu
         void AccessMenuForm_KeyDown(object sender, KeyEventArgs e)
         {
             int h;
+            e.Handled = true;
             // Checked before the empty-list guard so the option toggles even when there are no
             // devices.
             if (e.KeyCode == Keys.F12 || e.KeyCode == Keys.F2)       // Выбор добавления тревод и уставок системы вмести с добавлением доп данных

@@ -98,17 +98,18 @@ namespace Menu
       // AddDiskrDataForm
       // 
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
+      this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
       this.ClientSize = new System.Drawing.Size(363, 301);
       this.ControlBox = false;
       this.Controls.Add(this.label2);
       this.Controls.Add(this.ChanList);
       this.Controls.Add(this.label1);
       this.Controls.Add(this.DevList);
-      this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
       this.KeyPreview = true;
       this.MaximizeBox = false;
       this.MinimizeBox = false;
       this.Name = "AddDiskrDataForm";
+      this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
       this.Text = "Выбор данных";
       this.Paint += new System.Windows.Forms.PaintEventHandler(this.AccessMenuForm_Paint);
       this.Closing += new System.ComponentModel.CancelEventHandler(this.AddDiskrDataForm_Closing);
@@ -229,6 +230,7 @@ namespace Menu
     private void AccessMenuForm_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
     {
       int PenId;
+      e.Handled = true;
       if((e.KeyCode == Keys.F12) || (e.KeyCode == Keys.F2))
       {
         // F12 and F2 toggle the device's save flag whichever list has the cursor.

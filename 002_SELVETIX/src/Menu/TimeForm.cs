@@ -227,6 +227,7 @@ namespace Menu
 			this.Controls.Add(this.TimeLabel);
 			this.Controls.Add(this.DateLabel);
 			this.Location = new System.Drawing.Point(40, 40);
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Text = "Установка даты и времени";

@@ -233,6 +233,7 @@ namespace Menu
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
 			this.KeyPreview = true;
 			this.Location = new System.Drawing.Point(180, 80);
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Name = "UniSelMenuForm";

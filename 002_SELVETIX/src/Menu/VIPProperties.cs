@@ -435,6 +435,7 @@ namespace Menu {
       this.MaximizeBox = false;
       this.MinimizeBox = false;
       this.Name = "VIPProperties";
+      this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
       this.Text = "Закрытые свойства (tab->mouse)";
       this.ClientSize = new System.Drawing.Size(282, 166);
       this.Paint += new System.Windows.Forms.PaintEventHandler(this.DevProperties_Paint);
