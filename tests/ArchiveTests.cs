@@ -70,6 +70,17 @@ public class ArchiveTests : IDisposable
 	}
 
 	[Fact]
+	public void AReadPastTheEndLeavesTheDayFileFreeForTheNextBlock()
+	{
+		Write(1.5);
+		ArrayList a;
+		Assert.True(Db.SetIndex(Pen, T, 1));
+		Pen.iR = 15;
+		Assert.False(Db.GetBlock(Pen, 1, out a));
+		Write(2.5);
+	}
+
+	[Fact]
 	public void SetpointChangesGoUnderTheirPenAndAreReadBack()
 	{
 		PenClass.UstClass u = new PenClass.UstClass(Pen, "U");

@@ -1896,6 +1896,11 @@ namespace DB
                     {
                         if (BreakFlag)
                         {
+                            if (readstream != null)
+                            {
+                                readstream.Close();
+                            }
+
                             return BreakFlag;
                         }
 
@@ -2914,6 +2919,7 @@ namespace DB
                     // A pointer outside the file fails without moving to another day.
                     if (myPen.iR >= L1 || myPen.iR < 0)
                     {
+                        readStream.Close();
                         return false;
                     }
 
@@ -3183,6 +3189,7 @@ namespace DB
 
                     if (mySet.iR >= L1 || mySet.iR < 0)
                     {
+                        readStream.Close();
                         return false;
                     }
 
@@ -3412,6 +3419,7 @@ namespace DB
 
                     if (mySet.iR >= L1 || mySet.iR < 0)
                     {
+                        readStream.Close();
                         return false;
                     }
 
@@ -3641,6 +3649,7 @@ namespace DB
 
                     if (mySet.iR >= L1 || mySet.iR < 0)
                     {
+                        readStream.Close();
                         return false;
                     }
 
@@ -4704,6 +4713,7 @@ namespace DB
 
                                         // iS already points past the hit, so a call with Next =
                                         // true continues after it.
+                                        readStream.Close();
                                         return true;
                                     }
                                 }
