@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Menu;
+using Menu.VirtualKeyboard;
 using MenuVALMETRA;
 using RMTMenu;
 using SELVETIX;
@@ -175,6 +177,27 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void RefusedEventFormulaLeavesThePreviousOne()
+	{
+		DeviceVariables d;
+		RMT_Menu m = NewMenu(out d);
+		EventClass ev = (EventClass)d.Event[0];
+		ev.Set_Calc("1>0");
+		MainForm.MForm.AccessC.CurrentUserID = 0;
+		Assert.True(MainForm.MForm.AccessC.CurrentUser.IsCorrectPassword("0"));
+		m.Message.VisibleChanged += (s, e) => { if (m.Message.Visible) m.Message.BeginInvoke((MethodInvoker)m.Message.Close); };
+		m.menu.BaseNode.Show();
+		SubMenuPanel p = m.menu.BaseNode;
+		foreach (string row in new[] { "Настройки", "События", ev.Name, "Расчёт: " })
+		{
+			for (int i = 0; i < 9 && p.SelectedItem.Name != row; i++) Press(m, Keys.Down);
+			if (row != "Расчёт: ") { Press(m, Keys.Enter); p = p.SelectedItem.NextPanel ?? p.GetItem(0).NextPanel; }
+		}
+		((VirtualKeyboardFullForm.Set_Val_Handler)p.SelectedItem.ItemObject)("1>(0");
+		Assert.Equal("1>0", ev.Get_Calc());
+	}
+
+	[Fact]
 	public void DeviceAndPortSettingsSurviveARestart()
 	{
 		DeviceVariables d = NewDevice();
@@ -197,6 +220,19 @@ public class MenuTests : IDisposable
 		Assert.Equal(new object[] { "Котельная", "17", (byte)1, "5", "30", (byte)3, (byte)1, "7", new TimeSpan(0, 1, 3), ProtocolType.ZalvorioASCII, (byte)2, (byte)1 },
 			new object[] { e.DeviceName, e.Get_DevAddr(), e.ExtDevEn, e.Getstr_MinAddrSearch(), e.Getstr_MaxAddrSearch(), e.ScreenScroll, e.ScrSaveOnTime,
 				e.Get_strWaitTime(), e.PostTimeF, e.OutCOM_Protocol, e.OutCOM_Parity, e.OutCOM_StopBits });
+	}
+
+	[Fact]
+	public void ComSpeedSetForTheDeviceReachesThePort()
+	{
+		DeviceVariables d = NewDevice();
+		Environment.SetEnvironmentVariable("SELVETIX_COM1", "/dev/null");
+		d.oCOM = new COM_port();
+		Assert.True(d.oCOM.Open(Constants_Enums.COMout, 9600, 0));
+		Environment.SetEnvironmentVariable("SELVETIX_COM1", null);
+		d.Set_OutCOM_BaudRate(7);
+		object port = typeof(COM_port).GetField("port", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d.oCOM);
+		Assert.Equal(Constants_Enums.ComSpeed[7], ((int[])port.GetType().GetField("LineSettings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(port))[0]);
 	}
 
 	[Fact]

@@ -316,12 +316,14 @@ namespace RMTMenu
       EventClass curEvent = curItem.ParentPanel.ParentItem.ItemObject as EventClass;
       // A decimal comma typed on the keyboard becomes a dot, e.g. "1,5*x" becomes "1.5*x".
       Func = Func.Replace(',', '.');
-      // The formula is stored before the trial evaluation. It stays set even when evaluation
-      // fails; the warning only reports Func.LastError.
+      // The formula is stored before the trial evaluation; when evaluation fails, the previous
+      // formula is put back and the warning reports Func.LastError.
+      String OldCalc = curEvent.Get_Calc();
       curEvent.Set_Calc(Func);
       curEvent.Func.GetFuncResult(out error);
       if (error)
       {
+        curEvent.Set_Calc(OldCalc);
         Message.ShowDialog(Constants_Enums.ErrFuncText + curEvent.Func.LastError, Constants_Enums.WarningCaption, 1);
         EventPropertiesPanel.RedrawIfIntersect(new Rectangle(Message.Location, Message.Size));
       }

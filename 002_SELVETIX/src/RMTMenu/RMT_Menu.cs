@@ -278,6 +278,11 @@ namespace RMTMenu
 	    try
 	    {
 		DateTimeSelForm.Location = new Point( item.Rect.Right - 5, item.Rect.Y );
+		// Keeps the dialog on screen with a 10-pixel margin, as the other dialogs do.
+		if (DateTimeSelForm.Location.Y + DateTimeSelForm.Height > Constants_Enums.ScrYres)
+		    DateTimeSelForm.Location = new Point(DateTimeSelForm.Location.X, Constants_Enums.ScrYres - 10 - DateTimeSelForm.Height);
+		if (DateTimeSelForm.Location.X + DateTimeSelForm.Width > Constants_Enums.ScrXres)
+		    DateTimeSelForm.Location = new Point(Constants_Enums.ScrXres - 10 - DateTimeSelForm.Width, DateTimeSelForm.Location.Y);
 		DateTimeSelForm.ShowDialog();
 		// DoEvents lets queued window messages run after the dialog closes, before the panel is
 		// redrawn.
@@ -667,13 +672,15 @@ namespace RMTMenu
 	    //
 	    Func=Func.Replace(',','.');
 	    //
+	    string OldCalc = ch.Get_Calc();
 	    ch.Set_Calc(Func);
 	    //
 	    ch.Func.GetFuncResult(out err);
 	    // Every comma was turned into a dot first, so "1,5" is stored as "1.5". Set_Calc has
-	    // already run before this test evaluation, and an error here only brings up a warning.
+	    // already run before this test evaluation; an error puts the previous formula back.
 	    if (err)
 	    {
+		ch.Set_Calc(OldCalc);
 		Message.ShowDialog(Constants_Enums.ErrFuncText+ch.Func.LastError, Constants_Enums.WarningCaption, 1);
 		//
 		RelayPropertiesPanel.RedrawIfIntersect(new Rectangle(Message.Location.X, Message.Location.Y, Message.Size.Width, Message.Size.Height));
@@ -857,12 +864,15 @@ namespace RMTMenu
 	    //
 	    Func=Func.Replace(',','.');
 	    //
+	    string OldCalc = ch.Get_Calc();
 	    ch.Set_Calc(Func);
 	    //
 	    ch.Func.GetFuncResult(out err);
-	    // Same as for relays: commas became dots and Set_Calc ran before this check.
+	    // Same as for relays: commas became dots, Set_Calc ran before this check, and an error
+	    // puts the previous formula back.
 	    if (err)
 	    {
+		ch.Set_Calc(OldCalc);
 		Message.ShowDialog(Constants_Enums.ErrFuncText+ch.Func.LastError, Constants_Enums.WarningCaption, 1);
 		//
 		PVIPropertiesPanel.RedrawIfIntersect(new Rectangle(Message.Location.X, Message.Location.Y, Message.Size.Width, Message.Size.Height));

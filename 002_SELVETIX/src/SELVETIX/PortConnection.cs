@@ -92,8 +92,9 @@ namespace SELVETIX
                 this.BaudRate = BaudRate;
                 this.Timeout = Timeout;
                 Port p = new Port(PortName);
-                if (!p.Open())
+                if (!p.Open() || !p.SetLine(BaudRate, Parity, StopBits))
                 {
+                    p.Close();
                     SetError(1, PortName);
                     return false;
                 }
@@ -133,7 +134,7 @@ namespace SELVETIX
         {
             lock (this)
             {
-                if (port == null) return false;
+                if (port == null || !port.SetLine(BaudRate, Parity, StopBits)) return false;
                 this.Protocol = Protocol;
                 ClrRxBuffer();
                 return true;
@@ -144,7 +145,7 @@ namespace SELVETIX
         {
             lock (this)
             {
-                if (port == null) return false;
+                if (port == null || !port.SetLine(BaudRate, Parity, StopBits)) return false;
                 this.BaudRate = BaudRate;
                 return true;
             }

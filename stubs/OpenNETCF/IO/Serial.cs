@@ -55,6 +55,18 @@ namespace OpenNETCF.IO.Serial
 			}
 		}
 
+		/// <summary>
+		/// Takes the line's speed, parity and stop bits; false when the port is not open. A pseudo-terminal
+		/// has no line speed, so they are only kept.
+		/// </summary>
+		public bool SetLine(int BaudRate, byte Parity, byte StopBits)
+		{
+			if (Dev == null) return false;
+			LineSettings = new int[] { BaudRate, Parity, StopBits };
+			return true;
+		}
+		int[] LineSettings;
+
 		public void Close()
 		{
 			if (Dev == null) return;
