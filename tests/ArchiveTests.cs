@@ -148,6 +148,31 @@ public class ArchiveTests : IDisposable
 	}
 
 	[Fact]
+	public void ABoardInputOnTheDiscreteStripDrawsItsBarWhenOn()
+	{
+		Dev.AddPeriferal("Плата д.вх./реле");
+		PeriferalsClass p = (PeriferalsClass)Dev.Periferals[0];
+		p.AddChannal("1");
+		ScreenClass s = Dev.AddScreen("");
+		// the board's first discrete input, as «Дискретные данные» adds it
+		s.AddDPen(Dev.Pen.Count + Dev.Event.Count, 0);
+		s.Graphic.Set_FontColor(2);
+		using (Chart.DiskretForm f = new Chart.DiskretForm())
+		{
+			f.Show(s, 0, 0, 200, 300, 0);
+			f.Refresh();
+			((PeriferalsClass.Channal_class)p.Channal[0]).Value = 1;
+			f.WorkAddVal();
+			BindingFlags priv = BindingFlags.NonPublic | BindingFlags.Instance;
+			Bitmap b = (Bitmap)typeof(GraphicsVALMETRA).GetField("Buffer", priv).GetValue(typeof(Chart.DiskretForm).GetField("Graphik", priv).GetValue(f));
+			int row = (int)typeof(Chart.DiskretForm).GetField("TPBorder", priv).GetValue(f) - 1;
+			DPenClass d = (DPenClass)s.DPen[0];
+			Assert.Equal(Color.Red.ToArgb(), b.GetPixel((d.Xlo + d.Xhi) / 2, row).ToArgb());
+			f.End();
+		}
+	}
+
+	[Fact]
 	public void PaperScrollMovesOnlyTheCopiedBand()
 	{
 		using (Panel p = new Panel { BackColor = Color.White, Size = new Size(100, 60) })

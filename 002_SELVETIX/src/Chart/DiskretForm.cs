@@ -313,6 +313,15 @@ namespace Chart
                         State = TmpDPen.Pen.DiskrValue;
                     }
                 }
+                else if (TmpDPen.Channal != null)
+                {
+                    if (TmpDPen.Channal.DiskrValue_new || DrawPenAnywhere)
+                    {
+                        TmpDPen.Channal.DiskrValue_new = false;
+                        NewValue = true;
+                        State = TmpDPen.Channal.DiskrValue;
+                    }
+                }
 
                 // An attached Event is read last and, when it fires, overrides any state taken
                 // from the pen above.
@@ -355,6 +364,10 @@ namespace Chart
                 if (TmpDPen.Pen != null)
                 {
                     UniPen.Color = TmpDPen.Pen.wPen.Color;
+                }
+                else if (TmpDPen.Channal != null)
+                {
+                    UniPen.Color = FontColor;
                 }
                 // The Event colour wins over the pen colour; UniPen is shared, so it keeps this
                 // colour after the call.
@@ -429,6 +442,10 @@ namespace Chart
                 if (TmpDPen.Pen != null)
                 {
                     UniPen.Color = TmpDPen.Pen.wPen.Color;
+                }
+                else if (TmpDPen.Channal != null)
+                {
+                    UniPen.Color = FontColor;
                 }
                 if (TmpDPen.Event != null)
                 {
