@@ -152,8 +152,6 @@ namespace Boards
 		DateTime Started = DateTime.Now;
 		static Encoding Enc = Encoding.GetEncoding(1251);
 
-		public BoardBus(Stream Port, string Spec) : this(Port, Port, Spec) { }
-
 		public BoardBus(string Path, string Spec)
 			: this(new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1),
 				new FileStream(Path, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1), Spec) { }

@@ -67,11 +67,8 @@ namespace OpenNETCF.Net
 
 	public class AdapterException : Exception
 	{
-		public readonly uint ErrorCode;
-
 		public AdapterException(uint errorCode, string message) : base(message)
 		{
-			ErrorCode = errorCode;
 		}
 	}
 }

@@ -71,23 +71,14 @@ int SetLocalTime(const SYSTEMTIME *st)
 
 void SetDaylightTime(uint32_t dst) { }
 
-int KernelIoControl(int32_t code, void *in, int32_t inSize, void *out, int32_t outSize, int32_t *returned) { return 1; }
-
 void *FindWindow(const char *className, const char *windowName) { return (void *)1; }
 
 void *ShowWindow(void *hwnd, int32_t cmdShow) { return (void *)1; }
-
-void *MoveWindow(void *hwnd, int32_t x, int32_t y, int32_t width, int32_t height, int32_t repaint) { return (void *)1; }
-
-/* SM_CXSCREEN, SM_CYSCREEN: the 800x600 panel. */
-int32_t GetSystemMetrics(int32_t index) { return index == 0 ? 800 : index == 1 ? 600 : 0; }
 
 int SystemParametersInfo(int32_t action, int32_t uiParam, void *pvParam, int32_t winIni) { return 1; }
 
 /* SYSMEM_CHANGED */
 uint32_t SetSystemMemoryDivision(uint32_t storePages) { return 0; }
-
-void *CreateWatchDogTimer(const uint16_t *name, uint32_t period, uint32_t wait, uint32_t action, uint32_t param, uint32_t flags) { return (void *)1; }
 
 /* Only "coldreboot" is asked for: the program ends as at power-off; starting it again is the power-on. */
 uint32_t SetSystemPowerState(const uint16_t *state, uint32_t stateFlags, uint32_t options) { _exit(0); }

@@ -172,11 +172,6 @@ namespace DrawingVALMETRA
             Draw(delegate(Graphics g) { using (SolidBrush b = new SolidBrush(color)) g.FillRectangle(b, rc); }, rc, 0, false);
         }
 
-        public void FillEllipse(Color color, Rectangle rc)
-        {
-            Draw(delegate(Graphics g) { using (SolidBrush b = new SolidBrush(color)) g.FillEllipse(b, rc); }, rc, 1, false);
-        }
-
         /// <summary>
         /// One line of text from the top left corner of rc, turned counter-clockwise by font.Angle
         /// degrees about that corner (270 runs downwards).

@@ -626,7 +626,11 @@ namespace Menu {
             //-----------------------------
           }
           // Без оконного менеджера (Mono) GotFocus после клавиатуры не приходит: значения перечитываются здесь
-          if (MenuWindows[CurrPunkt - 1] is VirtualKeyboardFullForm) { OnePaint = 0; Invalidate(); }
+          if (MenuWindows[CurrPunkt - 1] is VirtualKeyboardFullForm)
+          {
+            OnePaint = 0;
+            Invalidate();
+          }
         }
       }
       if (e.KeyCode == Keys.Escape || e.KeyCode == Keys.Left)

@@ -143,7 +143,19 @@ namespace SELVETIX
 			//
 			InitializeComponent();
 			// Без оконного менеджера (Mono) фокус не возвращается видимой форме после закрытия или скрытия другой
-			Application.Idle += delegate { Form top = this; foreach (Form f in Application.OpenForms) if (f.TopLevel && f.Visible) { if (f.ContainsFocus) return; top = f; } top.Focus(); };
+			Application.Idle += delegate
+			{
+				Form top = this;
+				foreach (Form f in Application.OpenForms)
+				{
+					if (f.TopLevel && f.Visible)
+					{
+						if (f.ContainsFocus) return;
+						top = f;
+					}
+				}
+				top.Focus();
+			};
 		}
 
 		/// <summary>

@@ -30,9 +30,7 @@ namespace SELVETIX
         public sfHandler OkFunc;
         /// <summary>Values of Mode: 0 Yes/No, 1 Ok.</summary>
         public enum OpenFlag { OpenYesNo, OpenOk }
-        public enum MesFormType { YesNo, Ok }
         public enum MessageType { YesNo, Ok }
-        public enum RadButtons { rbYesNo, rbOk }
 
 		public MessageForm()
 		{

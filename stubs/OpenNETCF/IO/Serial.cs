@@ -28,8 +28,6 @@ namespace OpenNETCF.IO.Serial
 			this.PortName = PortName;
 		}
 
-		public bool IsOpen { get { return Dev != null; } }
-
 		public bool Open()
 		{
 			string path = Environment.GetEnvironmentVariable("SELVETIX_" + PortName.TrimEnd(':'));
@@ -103,15 +101,12 @@ namespace OpenNETCF.IO.Serial
 
 		public bool DTR
 		{
-			get { return pDTR; }
 			set
 			{
-				pDTR = value;
 				int bits = TIOCM_DTR;
 				if (Dev != null) ioctl(Dev.Fd, new UIntPtr(value ? TIOCMBIS : TIOCMBIC), ref bits);
 			}
 		}
-		bool pDTR;
 
 		const uint TIOCMGET = 0x5415, TIOCMBIS = 0x5416, TIOCMBIC = 0x5417;
 		const int TIOCM_DTR = 0x002, TIOCM_CTS = 0x020, TIOCM_DSR = 0x100;

@@ -1051,6 +1051,7 @@ namespace SELVETIX.Variables
                 sw.WriteLine(NetAdapter.Subnet_mask);
                 sw.WriteLine(NetAdapter.Gateway);
                 sw.WriteLine(NetAdapter.Port.ToString());
+                sw.WriteLine(NetAdapter.MACaddress);
 
                 sw.Flush();
                 sw.Close();

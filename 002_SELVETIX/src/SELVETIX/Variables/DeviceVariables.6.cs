@@ -439,6 +439,10 @@ namespace SELVETIX.Variables
                     // установить порт
                     Set_TCPort(sr.ReadLine());
                     
+                    //------------------------------------
+                    // адрес MODBUS'a
+                    tmpstr = sr.ReadLine();
+                    
                     // Lets the message loop run before the adapter settings are read back.
                     Application.DoEvents();
                     NetAdapter.RefreshAdapterSettings();

@@ -816,8 +816,8 @@ namespace SELVETIX.Variables
 						settingsfile="\\Storage Card\\Reports\\"+ParentDevice.PrjName+"\\"+Index.ToString();
 						if (File.Exists(settingsfile+"\\Report.rmt")){
 							fs=new FileStream(settingsfile+"\\Report.rmt",FileMode.Open,FileAccess.Read);
-							// Number of whole pages. For example, 40 bytes with PageLength 12
-							// gives 3 pages, so the last page index is 2.
+							// Number of whole pages. For example, 200 bytes with PageLength 72
+							// gives 2 pages, so the last page index is 1.
 							if (fs==null) test=0; else test=(int)Math.Floor((double)fs.Length/(double)PageLength);
 							ReadReport(test - 1,ref onEvent,ref offEvent,ref Average,ref AveragePC,ref MaxVal,ref MaxValTime,ref MinVal,ref MinValTime,ref SummIntegr,ref BreaksCount);
 						}
@@ -939,8 +939,8 @@ namespace SELVETIX.Variables
 							return;
 						}
 						if (fsrep.Length>PageLength){
-							// For example, 36 bytes, PageLength 12 and FileIndex 1 copy bytes 0–11
-							// and 24–35, writing 24 bytes.
+							// For example, 216 bytes, PageLength 72 and FileIndex 1 copy bytes 0–71
+							// and 144–215, writing 144 bytes.
 							long pagepos=FileIndex*PageLength;
 							if (fsrep.Length>=pagepos+PageLength&&fsrep.Length<1000000L){
 								wfsrep=new FileStream(settingsfile+"\\Report.rmt",FileMode.Create,FileAccess.Write);
