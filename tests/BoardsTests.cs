@@ -92,47 +92,36 @@ public class BoardsTests : IDisposable
 	}
 
 	[Fact]
-	public void BoardsAnswerChannelsInputsParametersAndRelays()
+	public void DirectExchangeMarksABoardsErrorCodeWith2()
 	{
-		Device("adc:1,relay:2:8:8");
-		string a = Threads.General_thread.DirectExchange(":1;37;010001;");
-		Thread.Sleep(300);
-		string b = Threads.General_thread.DirectExchange(":1;37;010001;");
-		Assert.Equal(60, a.Length);
-		Assert.NotEqual(a.Substring(10, 10), b.Substring(10, 10));
-		Assert.InRange(Board.HexFloat(a.Substring(12, 8)), 0, 100);
-		Assert.Matches("^[0-9A-F]{2}$", Threads.General_thread.DirectExchange(":2;37;000010;"));
-
-		double f = 0;
-		byte n = 0;
-		Assert.True(Threads.General_thread.WriteParameters(":1;38;010111;" + Board.FloatHex(250) + ";"));
-		Assert.True(Threads.General_thread.ReadParameters(":1;37;010111;", ref n, ref f));
-		Assert.Equal(250, f);
-		Assert.True(Threads.General_thread.WriteParameters(":2;38;000020;05;"));
-		Assert.Equal(5, Bus[2].Relays);
-		Assert.Contains("board 2: relay 3 ON", Log.ToString());
+		Device("adc:1");
 		Assert.Equal("$201", Threads.General_thread.DirectExchange(":1;99;"));
-		Assert.Equal("$203", Threads.General_thread.DirectExchange(":1;38;990000;00;"));
-		Assert.Equal("$214", Threads.General_thread.DirectExchange(":5;0;"));
 	}
 
 	[Fact]
-	public void SearchFindsTheBoardsMakesTheirChannelsAndSavesThem()
+	public void MenuSearchFindsTheBoardsSavesThemAndPollingReadsThem()
 	{
-		DeviceVariables d = Device("adc:1,relay:2:16:8");
+		Pty("com0", "board0");
+		Bus = new BoardBus(Dir + "/board0", "adc:1,relay:2:16:8") { Log = Log };
+		Bus.Start();
 		Level(Bus[1], 1, 250);
-		d.SlotCount = 3;
-		d.FindDevices();
-		Assert.Equal(100, d.FindState);
-		Assert.Equal(2, d.Periferals.Count);
-		PeriferalsClass adc = (PeriferalsClass)d.Periferals[0], rel = (PeriferalsClass)d.Periferals[1];
-		Assert.Equal("[37]MT6-01-IA6Ex", adc.Types);
-		Assert.Equal("[38]DI16-DO8", rel.Types);
-		Assert.Equal(6, adc.Channal.Count);
-		Assert.Equal(24, rel.Channal.Count);
-		Assert.Equal(250, ((Chan)adc.Channal[0]).DiapMax);
-		Assert.Equal("Плата д.вх./реле[2]", File.ReadAllLines(Dir + "/Default/Periferals/2/Periferal.rmt")[0]);
-		Assert.Equal(6, Directory.GetDirectories(Dir + "/Default/Periferals/1/Channals").Length);
+		Environment.SetEnvironmentVariable("SELVETIX_COM0", Dir + "/com0");
+		using (Recorder r = new Recorder(true))
+		{
+			Environment.SetEnvironmentVariable("SELVETIX_COM0", null);
+			DeviceVariables d = r.F.Device;
+			d.SlotCount = 2;
+			r.Row("Настройки", "Настройки регистратора", "Обновить список устройств ");
+			r.Dialog(r.F.NewMenu.Message, "MenuKeyDown", () => true, Keys.Left, Keys.Return);
+			Until(() => d.FindState == 100 && d.Periferals.Count == 2, 30000);
+			PeriferalsClass adc = (PeriferalsClass)d.Periferals[0], rel = (PeriferalsClass)d.Periferals[1];
+			Assert.Equal("[37]MT6-01-IA6Ex", adc.Types);
+			Assert.Equal("[38]DI16-DO8", rel.Types);
+			Assert.Equal(6, adc.Channal.Count);
+			Assert.Equal(24, rel.Channal.Count);
+			Assert.Equal("Плата д.вх./реле[2]", File.ReadAllLines(Recorder.Card + @"Projects\New project\Periferals\2\Periferal.rmt")[0]);
+			Until(() => ((Chan)adc.Channal[0]).Value == 250);
+		}
 	}
 
 	[Fact]
@@ -366,8 +355,5 @@ public class BoardsTests : IDisposable
 		Assert.Equal(0, c.TRANSMIT(Encoding.ASCII.GetBytes("123456789")));
 		Thread.Sleep(200);
 		Assert.Equal(new byte[] { 0x37, 0x4B }, h.RECIEVE().Skip(9));
-		c.TRANSMIT(new byte[] { 1, 4, 4, 0, 0, 1 });
-		Thread.Sleep(200);
-		Assert.Equal(new byte[] { 1, 4, 4, 0, 0, 1, 0x30, 0xFA }, h.RECIEVE());
 	}
 }

@@ -198,22 +198,4 @@ public class MenuTests : IDisposable
 			new object[] { e.DeviceName, e.Get_DevAddr(), e.ExtDevEn, e.Getstr_MinAddrSearch(), e.Getstr_MaxAddrSearch(), e.ScreenScroll, e.ScrSaveOnTime,
 				e.Get_strWaitTime(), e.PostTimeF, e.OutCOM_Protocol, e.OutCOM_Parity, e.OutCOM_StopBits });
 	}
-
-	[Fact]
-	public void ClockIsSetThroughTheOffset()
-	{
-		string file = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".selvetix_clock_offset");
-		string old = File.Exists(file) ? File.ReadAllText(file) : null;
-		try
-		{
-			DateTime want = Time.GetDateTime().AddHours(-3);
-			Assert.True(Time.SetDateTime(want));
-			Assert.InRange((Time.GetDateTime() - want).TotalSeconds, 0, 2);
-		}
-		finally
-		{
-			if (old != null) File.WriteAllText(file, old);
-			else File.Delete(file);
-		}
-	}
 }

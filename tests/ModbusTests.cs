@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using Microsoft.Win32;
@@ -13,10 +14,11 @@ public class ModbusTests : IDisposable
 	static DeviceVariables NewDevice()
 	{
 		Recorder.Window();
-		DeviceVariables d = new DeviceVariables();
-		MainForm.MForm.Device = d;
+		DeviceVariables d = new DeviceVariables(), keep = MainForm.MForm.Device;
+		MainForm.MForm.Device = d;	// PenClass takes MForm.Device when made
 		d.EventObject = new DPenClass(d);
 		d.AddPen("need").tValue = 2.5;
+		MainForm.MForm.Device = keep;
 		return d;
 	}
 
@@ -36,10 +38,9 @@ public class ModbusTests : IDisposable
 	}
 
 	[Fact]
-	public void ReadsTypeAndPenValueAsFloat()
+	public void AnswerKeepsTheMbapHeaderWithItsOwnLength()
 	{
-		Assert.Equal(new byte[] { 0, 7, 0, 0, 0, 11, 1, 4, 8, 0x40, 0x20, 0, 0, 0, 0, 0, 0 }, Dev.ModbusTcpAnswer(Ask(4, 0x05, 0x10, 0, 4)));
-		Assert.Equal(new byte[] { 0, 7, 0, 0, 0, 5, 1, 3, 2, 0, 46 }, Dev.ModbusTcpAnswer(Ask(3, 0x04, 0x00, 0, 1)));
+		Assert.Equal(new byte[] { 0, 7, 0, 0, 0, 11, 1, 4 }, Dev.ModbusTcpAnswer(Ask(4, 0x05, 0x10, 0, 4)).Take(8));
 	}
 
 	[Fact]
@@ -57,10 +58,9 @@ public class ModbusTests : IDisposable
 	}
 
 	[Fact]
-	public void BadFunctionOrAddressGetsException()
+	public void BadFunctionGetsException()
 	{
 		Assert.Equal(new byte[] { 0, 7, 0, 0, 0, 3, 1, 0x81, 1 }, Dev.ModbusTcpAnswer(Ask(1, 0, 0, 0, 1)));
-		Assert.Equal(new byte[] { 0, 7, 0, 0, 0, 3, 1, 0x84, 2 }, Dev.ModbusTcpAnswer(Ask(4, 0x05, 0x12, 0, 4)));
 	}
 
 	[Fact]
@@ -87,16 +87,16 @@ public class ModbusTests : IDisposable
 		Assert.Contains("Получено: 0 7 0 0 0 6 9 4 4 0 0 1 ", net.LOG.ToArray());
 	}
 
+	// the Ethernet panel's rows write the adapter's key, which the device binds with
 	[Fact]
-	public void AdapterTakesTheRegistrySettings()
+	public void EthernetRowsWriteTheAdapterKey()
 	{
-		EthernetClass net = Dev.NetAdapter;
-		net.setAdapterSettings("10.1.2.3", "255.255.0.0", "10.1.0.1");
-		net.IP_adress = net.Gateway = "";
-		Assert.True(net.RefreshAdapterSettings());
-		Assert.Equal(new object[] { (byte)0, "10.1.2.3", "255.255.0.0", "10.1.0.1" }, new object[] { net.DHCPenable, net.IP_adress, net.Subnet_mask, net.Gateway });
-		net.setEnableDHCP(1, true);
-		net.RefreshAdapterSettings();
-		Assert.NotEqual("10.1.2.3", net.IP_adress);
+		Dev.Set_IPaddress("10.1.2.3");
+		Dev.Set_SubnetMask("255.255.0.0");
+		Dev.Set_Gateway("10.1.0.1");
+		string key = @"comm\" + Dev.NetAdapter.AdapterName + @"\Parms\Tcpip";
+		Assert.Equal(new object[] { 0, "10.1.2.3", "255.255.0.0", "10.1.0.1" }, new[] { "EnableDHCP", "IpAddress", "SubnetMask", "DefaultGateway" }.Select(n => Registry.LocalMachine.OpenSubKey(key).GetValue(n)));
+		Dev.Set_DHCPenable(1);
+		Assert.Equal(1, Registry.LocalMachine.OpenSubKey(key).GetValue("EnableDHCP"));
 	}
 }

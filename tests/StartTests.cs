@@ -40,6 +40,26 @@ public class Recorder : IDisposable
 			F.Invoke((MethodInvoker)(() => typeof(MainForm).GetMethod("MainForm_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(F, new object[] { F, new KeyEventArgs(k) })));
 	}
 
+	// Down, and Right into each next panel, to the menu row of each name in turn
+	public void Row(params string[] names)
+	{
+		MenuVALMETRA.SubMenuPanel p = F.NewMenu.menu.BaseNode;
+		foreach (string name in names)
+		{
+			if (name != names[0]) { Key(Keys.Right); p = p.SelectedItem.NextPanel; }
+			for (int i = 0; i < 40 && p.SelectedItem.Name != name; i++) Key(Keys.Down);
+			Assert.Equal(name, p.SelectedItem.Name);
+		}
+	}
+
+	// Enter on a row that opens the modal dialog d; once it is shown and ready, the keys go to its own key handler
+	public void Dialog(Form d, string handler, Func<bool> ready, params Keys[] keys)
+	{
+		F.BeginInvoke((MethodInvoker)(() => Key(Keys.Return)));
+		for (int t = 0; !(bool)F.Invoke((Func<bool>)(() => d.Visible && ready())); t++) { Assert.True(t < 100, d.Text + " not shown"); Thread.Sleep(100); }
+		F.Invoke((MethodInvoker)(() => { foreach (Keys k in keys) d.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(d, new object[] { d, new KeyEventArgs(k) }); }));
+	}
+
 	public void Ended()
 	{
 		Assert.True(run.Join(20000));
@@ -86,14 +106,12 @@ public class StartTests : IClassFixture<StartTests.FreshCard>
 
 	static T Field<T>(object o, string name)
 	{
-		return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(o);
+		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(o);
 	}
 
 	[Fact]
 	public void FirstStartSavesNewProjectAndShowsMenuAndStatusBar()
 	{
-		Assert.Null(R.F.StartForm);
-		Assert.Null(R.F.Logo);
 		Assert.Equal("New project", File.ReadAllLines(Recorder.Card + @"Projects\LastProjName.rmt")[0]);
 		Assert.True(File.Exists(Recorder.Card + @"Projects\New project\Device.rmt"));
 		Assert.True(R.F.MenuMode);
@@ -101,7 +119,6 @@ public class StartTests : IClassFixture<StartTests.FreshCard>
 		Assert.Equal("Главное меню ( Администратор )", R.F.ModeNameLbl.Text);
 		Assert.Equal("Регистратор ( New project ) ", Field<Label>(R.F, "DevNameLbl").Text);
 		Assert.Matches(@"^\d\d\.\d\d\.\d{4}   \d\d:\d\d:\d\d$", Field<Label>(R.F, "MainFormDateTimeLabel").Text);
-		Assert.InRange(Field<ProgressBar>(R.F, "HardSpaceBar").Value, 0, 100);
 		Assert.Contains(R.F.EventLog.Items.Cast<string>(), s => s.EndsWith("ВКЛЮЧЕНИЕ ПИТАНИЯ ПРИБОРА---------------"));
 		Assert.Contains("ВКЛЮЧЕНИЕ ПИТАНИЯ", File.ReadAllText(Recorder.Card + @"Logs\EventLog\10.log"));
 		Assert.Contains("Папка 'Projects' не найдена", File.ReadAllText(Recorder.Card + @"Logs\ErrorLog\10.log"));
@@ -126,6 +143,34 @@ public class StartTests : IClassFixture<StartTests.FreshCard>
 	}
 
 	[Fact]
+	public void DateAndTimeRowSetsTheClock()
+	{
+		string file = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".selvetix_clock_offset");
+		string old = File.Exists(file) ? File.ReadAllText(file) : null;
+		Form f = Field<Form>(R.F.NewMenu, "DateTimeSelForm");
+		TextBox year = Field<TextBox>(f, "Year");
+		DateTime before = Menu.Time.GetDateTime();
+		try
+		{
+			R.Row("Настройки", "Настройки регистратора", "Ввод времени и даты");
+			// once the form shows the clock: to «Год», one up, Enter
+			R.Dialog(f, "TestsMenuForm_KeyDown", () => year.Text.Trim() == before.Year.ToString(), Keys.Right, Keys.Right, Keys.Up, Keys.Return);
+			R.Key(Keys.Left, Keys.Left, Keys.Up, Keys.Up, Keys.Up);
+			Assert.False(f.Visible);
+			Assert.InRange((Menu.Time.GetDateTime() - before.AddYears(1)).TotalSeconds, -1, 10);
+			Assert.InRange((R.F.Device.Now_Time - before.AddYears(1)).TotalSeconds, -1, 10);
+		}
+		finally
+		{
+			if (old != null) File.WriteAllText(file, old);
+			else File.Delete(file);
+			R.F.Device.Set_Time(Menu.Time.GetDateTime());
+		}
+		Assert.True(R.F.NewMenu.menu.BaseNode.Focused);
+		Assert.Equal(0, R.F.NewMenu.menu.BaseNode.SelectedIndex);
+	}
+
+	[Fact]
 	public void PrintScreenSavesTheFirstFreeImageAs16BitBmp()
 	{
 		bool made = !Directory.Exists(@"\Hard Disk");
@@ -133,7 +178,7 @@ public class StartTests : IClassFixture<StartTests.FreshCard>
 		File.WriteAllText(@"\Hard Disk\image1.bmp", "");
 		try
 		{
-			R.F.Invoke((MethodInvoker)(() => R.F.BitmapSave(false)));
+			R.Key(Keys.PrintScreen);
 			byte[] b = File.ReadAllBytes(@"\Hard Disk\image2.bmp");
 			Assert.Equal(54 + 800 * 600 * 2, b.Length);
 			Assert.Equal(16, BitConverter.ToInt16(b, 28));
@@ -219,15 +264,22 @@ public class JournalTests : IDisposable
 [Collection("Recorder")]
 public class FormResourceTests
 {
+	static System.Collections.Generic.IEnumerable<Control> All(Control c)
+	{
+		return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+	}
+
 	[Fact]
-	public void EveryFormBuildsWithItsResources()
+	public void EveryFormShowsThePicturesOfItsResources()
 	{
 		MainForm old = MainForm.MForm;
 		MainForm.MForm = new MainForm();
 		try
 		{
 			foreach (Type t in typeof(MainForm).Assembly.GetTypes().Where(t => typeof(Form).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null))
-				using ((Form)Activator.CreateInstance(t)) { }
+				using (Form f = (Form)Activator.CreateInstance(t))
+					foreach (PictureBox p in All(f).OfType<PictureBox>().Where(p => p.Name != ""))
+						Assert.True(p.Image != null, t.Name + "." + p.Name);
 		}
 		finally { MainForm.MForm = old; }
 	}

@@ -13,8 +13,8 @@ public class StarterTests
 		Registry.LocalMachine.DeleteSubKeyTree(@"Software\Microsoft\Clock", false);
 		MethodInfo main = Assembly.Load("Starter").GetType("Starter.ClockDstLauncher").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
 		// Without an installed "\Storage Card\PMT59.exe" the launch at the end fails, as Process.Start does.
-		try { main.Invoke(null, new object[] { new string[0] }); }
-		catch (TargetInvocationException e) when (e.InnerException is Win32Exception) { }
+		TargetInvocationException e = Assert.Throws<TargetInvocationException>(() => main.Invoke(null, new object[] { new string[0] }));
+		Assert.Contains(@"\Storage Card\PMT59.exe", Assert.IsType<Win32Exception>(e.InnerException).Message);
 
 		RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Clock");
 		Assert.Equal(1, key.GetValue("AutoDST"));

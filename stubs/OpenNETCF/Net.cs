@@ -8,13 +8,17 @@ namespace OpenNETCF.Net
 {
 	public static class Networking
 	{
-		/// <summary>The adapters that are up, loopback left out.</summary>
+		/// <summary>The adapters that are up, loopback left out; the loopback alone when the host has no other (the device always has its adapter).</summary>
 		public static AdapterCollection GetAdapters()
 		{
 			AdapterCollection adapters = new AdapterCollection();
 			foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
 				if (ni.OperationalStatus == OperationalStatus.Up && ni.NetworkInterfaceType != NetworkInterfaceType.Loopback)
 					adapters.Add(new Adapter(ni));
+			if (adapters.Count == 0)
+				foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+					if (ni.NetworkInterfaceType == NetworkInterfaceType.Loopback)
+						adapters.Add(new Adapter(ni));
 			return adapters;
 		}
 	}
@@ -37,6 +41,7 @@ namespace OpenNETCF.Net
 			IPInterfaceProperties ip = ni.GetIPProperties();
 			Name = ni.Name;
 			MacAddress = ni.GetPhysicalAddress().GetAddressBytes();
+			if (MacAddress.Length < 6) MacAddress = new byte[6];
 			DhcpEnabled = ip.GetIPv4Properties().IsDhcpEnabled;
 			foreach (UnicastIPAddressInformation a in ip.UnicastAddresses)
 				if (a.Address.AddressFamily == AddressFamily.InterNetwork)
