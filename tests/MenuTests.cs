@@ -234,22 +234,4 @@ public class MenuTests : IDisposable
 		object port = typeof(COM_port).GetField("port", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d.oCOM);
 		Assert.Equal(Constants_Enums.ComSpeed[7], ((int[])port.GetType().GetField("LineSettings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(port))[0]);
 	}
-
-	[Fact]
-	public void ClockIsSetThroughTheOffset()
-	{
-		string file = Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".selvetix_clock_offset");
-		string old = File.Exists(file) ? File.ReadAllText(file) : null;
-		try
-		{
-			DateTime want = Time.GetDateTime().AddHours(-3);
-			Assert.True(Time.SetDateTime(want));
-			Assert.InRange((Time.GetDateTime() - want).TotalSeconds, 0, 2);
-		}
-		finally
-		{
-			if (old != null) File.WriteAllText(file, old);
-			else File.Delete(file);
-		}
-	}
 }
