@@ -190,8 +190,8 @@ public class MenuTests : IDisposable
 		SubMenuPanel p = m.menu.BaseNode;
 		foreach (string row in new[] { "Настройки", "События", ev.Name, "Расчёт: " })
 		{
+			if (row != "Настройки") { Press(m, Keys.Right); p = p.SelectedItem.NextPanel; }
 			for (int i = 0; i < 9 && p.SelectedItem.Name != row; i++) Press(m, Keys.Down);
-			if (row != "Расчёт: ") { Press(m, Keys.Enter); p = p.SelectedItem.NextPanel ?? p.GetItem(0).NextPanel; }
 		}
 		((VirtualKeyboardFullForm.Set_Val_Handler)p.SelectedItem.ItemObject)("1>(0");
 		Assert.Equal("1>0", ev.Get_Calc());

@@ -63,11 +63,6 @@ public class ServiceTests : IClassFixture<ServiceTests.Bench>
 	readonly List<string> Said = new List<string>();
 	public ServiceTests(Bench b) { R = b; }
 
-	static T Private<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-	}
-
 	// moves to the root item `top` and, when given, to its row `row`, as the arrow keys do
 	void Choose(string top, string row)
 	{
@@ -105,8 +100,8 @@ public class ServiceTests : IClassFixture<ServiceTests.Bench>
 	{
 		Choose("Тесты", "Тест встроенной клавиатуры");
 		R.Key(Keys.Return);
-		Menu.KeyboardTestForm kt = Private<Menu.KeyboardTestForm>(R.F.NewMenu, "KeyboardTest");
-		Label ok = Private<Label>(kt, "OKLabel");
+		Menu.KeyboardTestForm kt = StartTests.Field<Menu.KeyboardTestForm>(R.F.NewMenu, "KeyboardTest");
+		Label ok = StartTests.Field<Label>(kt, "OKLabel");
 		Assert.True(kt.Visible);
 		R.Key(Keys.Up, Keys.Down, Keys.Left, Keys.Right, Keys.Return, Keys.F9, Keys.F12, Keys.Up, Keys.Up);
 		Assert.False(ok.Visible);
@@ -122,19 +117,19 @@ public class ServiceTests : IClassFixture<ServiceTests.Bench>
 	{
 		Choose("Тесты", "Тест устройств дискретного ввода-вывода");
 		R.Key(Keys.Return);
-		Menu.DVVTestForm t = Private<Menu.DVVTestForm>(R.F.NewMenu, "DVVTest");
+		Menu.DVVTestForm t = StartTests.Field<Menu.DVVTestForm>(R.F.NewMenu, "DVVTest");
 		Assert.True(t.Visible);
 		Assert.Null(Threads.General_interface);
-		Assert.Equal("Плата № 2", Private<Label>(t, "DevNum").Text);
+		Assert.Equal("Плата № 2", StartTests.Field<Label>(t, "DevNum").Text);
 		R.Key(Keys.Down, Keys.Down, Keys.Return);
 		Assert.Equal(2, Bench.Bus[2].Relays);
-		Assert.Equal("Реле 2 [ X ]", Private<Label>(t, "Rel2Lbl").Text);
+		Assert.Equal("Реле 2 [ X ]", StartTests.Field<Label>(t, "Rel2Lbl").Text);
 		R.Key(Keys.Up, Keys.Up, Keys.Up, Keys.Return);
 		Assert.Equal(0xFF, Bench.Bus[2].Relays);
 		R.Key(Keys.Down, Keys.Return);
 		Assert.Equal(0, Bench.Bus[2].Relays);
 		Thread.Sleep(700);
-		Assert.Matches(@"^1\. = [01]$", Private<Label>(t, "D1Lbl").Text);
+		Assert.Matches(@"^1\. = [01]$", StartTests.Field<Label>(t, "D1Lbl").Text);
 		R.Key(Keys.Escape);
 		Assert.False(t.Visible);
 		Assert.NotNull(Threads.General_interface);

@@ -104,7 +104,7 @@ public class StartTests : IClassFixture<StartTests.FreshCard>
 	readonly Recorder R;
 	public StartTests(FreshCard r) { R = r; }
 
-	static T Field<T>(object o, string name)
+	internal static T Field<T>(object o, string name)
 	{
 		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(o);
 	}
