@@ -173,6 +173,20 @@ public class ArchiveTests : IDisposable
 	}
 
 	[Fact]
+	public void ARelayPickedForTheDiscreteStripIsThatRelay()
+	{
+		Dev.AddPeriferal("Плата д.вх./реле");
+		PeriferalsClass p = (PeriferalsClass)Dev.Periferals[0];
+		p.AddChannal("1");
+		p.AddChannal("2");
+		p.AddChannal("2");
+		ScreenClass s = Dev.AddScreen("");
+		// «Реле 1», the second row of the board's list in «Выбор данных»
+		s.AddDPen(Dev.Pen.Count + Dev.Event.Count, 1);
+		Assert.Same(p.Channal[1], ((DPenClass)s.DPen[0]).Channal);
+	}
+
+	[Fact]
 	public void PaperScrollMovesOnlyTheCopiedBand()
 	{
 		using (Panel p = new Panel { BackColor = Color.White, Size = new Size(100, 60) })

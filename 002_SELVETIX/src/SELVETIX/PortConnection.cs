@@ -54,7 +54,7 @@ namespace SELVETIX
         public int BaudRate;
         public int Timeout;                     // ожидание ответа, мс
         public byte Parity;                     // 0 - нет, 1 - нечёт, 2 - чёт, 3 - маркер, 4 - пробел
-        public byte StopBits;                   // 0 - 1, 1 - 1.5, 2 - 2
+        public byte StopBits;                   // 0 - 1, 1 - 2
         public ProtocolType Protocol = ProtocolType.ZalvorioASCII;
         public int MaxRecieveRepeated = 3;      // число повторов запроса без ответа
         public int CryticalErrorCount;          // ошибок передачи подряд

@@ -61,18 +61,18 @@ namespace SELVETIX.Variables
                     i -= MainForm.MForm.Device.Event.Count;
                     if (i >= 0)
                     {
-                        // Here i counts peripherals that own at least one channel of Type 1, and j
-                        // picks among that peripheral's Type 1 channels. A peripheral lowers i
-                        // once, at its first Type 1 channel, and the break then moves on to the
-                        // next peripheral. Example: i = 1 and j = 2 name the third Type 1 channel
-                        // of the second peripheral that has any.
+                        // Here i counts peripherals that own at least one channel of Type 1 or 2,
+                        // and j picks among that peripheral's Type 1 or 2 channels. A peripheral
+                        // lowers i once, at its first such channel, and the break then moves on to
+                        // the next peripheral. Example: i = 1 and j = 2 name the third Type 1 or 2
+                        // channel of the second peripheral that has any.
                         for (byte P = 0; P < MainForm.MForm.Device.Periferals.Count; P++)
                         {
                             Periferal = (PeriferalsClass)MainForm.MForm.Device.Periferals[P];
                             for (byte Cnl = 0; Cnl < Periferal.Channal.Count; Cnl++)
                             {
                                 Channal = (PeriferalsClass.Channal_class)Periferal.Channal[Cnl];
-                                if (Channal.Type == 1)
+                                if ((Channal.Type == 1) || (Channal.Type == 2))
                                 {
                                     if (i == 0)
                                     {
@@ -160,7 +160,7 @@ namespace SELVETIX.Variables
                             for (byte Cnl = 0; Cnl < Periferal.Channal.Count; Cnl++)
                             {
                                 Channal = (PeriferalsClass.Channal_class)Periferal.Channal[Cnl];
-                                if (Channal.Type == 1)
+                                if ((Channal.Type == 1) || (Channal.Type == 2))
                                 {
                                     if (i == 0)
                                     {
