@@ -486,6 +486,11 @@ namespace Chart
                     ((SELVETIX.Variables.PenClass)(Screen.Pen[i])).gValueOnPixel = (float)(MaxVal - MinVal) / BarHeight;
                 ((SELVETIX.Variables.PenClass)(Screen.Pen[i])).gistMaxVal_new = false;
                 ((SELVETIX.Variables.PenClass)(Screen.Pen[i])).gistMinVal_new = false;
+                // The bar is placed again on the new scale. When its area was filled with the
+                // background, it is redrawn from the zero end.
+                if (Screen.Gistogram.ShowTableRamka == 1)
+                    ((SELVETIX.Variables.PenClass)(Screen.Pen[i])).yold = BarMinY;
+                ((SELVETIX.Variables.PenClass)(Screen.Pen[i])).gValue_new = true;
             }
             for (int i = FromPen; i < ToPen; i++)
             {
