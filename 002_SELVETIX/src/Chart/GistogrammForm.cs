@@ -700,9 +700,9 @@ namespace Chart
                         TmpUst.gistValue_new = false;
                         TmpUst.gistType_new = false;
                     }
-                    // A single-pen redraw may have wiped the bar. Resetting yold makes the next
-                    // DrawNewCoordinate repaint it from the base.
-                    if (tNum != int.MaxValue)
+                    // A single-pen redraw, or any redraw with a frame, may have wiped the bar.
+                    // Resetting yold makes the next DrawNewCoordinate repaint it from the base.
+                    if (tNum != int.MaxValue || Screen.Gistogram.ShowTableRamka == 1)
                     {
                         ((SELVETIX.Variables.PenClass)Screen.Pen[i]).yold = BarMinY;
                     }
