@@ -81,6 +81,26 @@ public class ArchiveTests : IDisposable
 	}
 
 	[Fact]
+	public void TheRingTailIsMergedWholeWhenAChunkEndsAtItsEnd()
+	{
+		PenClass q = new PenClass(Dev, "Q");
+		for (int i = 1; i <= 60; i++) q.arDB.Add(new PenData(T.AddSeconds(i), i, 0));
+		Assert.True(Db.AddBlock(q));
+		byte[] records = File.ReadAllBytes(Dir + @"300305\Q.pen");
+		Pen.arDB.Add(new PenData(T, 0, 0));
+		Pen.arDB.Add(new PenData(T.AddSeconds(100), 0, 0));
+		Assert.True(Db.AddBlock(Pen));
+		// a 900-byte ring whose oldest record is at 600
+		File.WriteAllBytes(Dir + @"300305\P.ptm", records.Skip(300).Concat(records.Take(300)).ToArray());
+		Pen.iF = 600;
+		Pen.arDBF.Add(new PenData(T.AddSeconds(61), 61, 0));
+		Assert.True(Db.AddBlockF(Pen, 2), Db.LastErrorMsg);
+		byte[] pen = File.ReadAllBytes(Dir + @"300305\P.pen");
+		Assert.Equal(62 * 15, pen.Length);
+		Assert.Equal(records, pen.Skip(15).Take(900));
+	}
+
+	[Fact]
 	public void SetpointChangesGoUnderTheirPenAndAreReadBack()
 	{
 		PenClass.UstClass u = new PenClass.UstClass(Pen, "U");
@@ -97,6 +117,8 @@ public class ArchiveTests : IDisposable
 	[Fact]
 	public void SearchFindsValueInRangeThenTheNextAndErrorsOnRequest()
 	{
+		// a day before, recorded without this pen
+		Directory.CreateDirectory(Dir + "300304");
 		Write(10, 55, -1, 60);
 		PenData pd;
 		Assert.True(Db.Search(Pen, DateTime.MinValue, DateTime.MinValue, 50, 70, 0, false, out pd));

@@ -376,6 +376,7 @@ namespace DB
                                             if (index_r == readStream.Length)
                                             {
                                                 index_r = 0;
+                                                readStream.Seek(0, SeekOrigin.Begin);
                                             }
                                         }
                                         else
@@ -4597,6 +4598,15 @@ namespace DB
                         if (readStream != null)
                         {
                             readStream.Close();
+                        }
+                        if (!File.Exists((FD_Sort[k] as DirectoryInfo).FullName + "\\" + myPen.DBName + fileextPen))
+                        {
+                            if (k == pos)
+                            {
+                                pos++;
+                            }
+                            myPen.iS = 0;
+                            continue;
                         }
                         readStream = new FileStream((FD_Sort[k] as DirectoryInfo).FullName + "\\" + myPen.DBName + fileextPen, FileMode.Open, FileAccess.Read);
 
