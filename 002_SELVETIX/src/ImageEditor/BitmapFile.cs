@@ -36,11 +36,11 @@ namespace ImageEditor
 				bfReserved1 = bfReserved2 = 0;
 				// Whole bytes per pixel: 24 bpp gives 3, 16 bpp gives 2.
 				UInt32 bytesPerPixel = (UInt32)(infoHdr.biBitCount >> 3);
-				// Remainder of the row byte count modulo 4, added to the width in pixels and then
-				// scaled by bytes per pixel. Width 101 at 24 bpp: 303 % 4 = 3, row = 3 * 104 = 312
+				// Padding bytes that round the row byte count up to a multiple of 4.
+				// Width 101 at 24 bpp: 303 bytes + 1 padding byte, row = 304
 				// bytes.
-				UInt32 pitch = ((UInt32)infoHdr.biWidth * bytesPerPixel) % 4u;
-				UInt32 sizeOfLine = bytesPerPixel * (UInt32)(infoHdr.biWidth + pitch);
+				UInt32 pitch = (4u - ((UInt32)infoHdr.biWidth * bytesPerPixel) % 4u) % 4u;
+				UInt32 sizeOfLine = bytesPerPixel * (UInt32)infoHdr.biWidth + pitch;
 				sizeOfImageData = (UInt32)infoHdr.biHeight * sizeOfLine;
 				// The output buffer is allocated at exactly this size, so any pixel data past it
 				// cannot be written.
@@ -245,6 +245,8 @@ namespace ImageEditor
                                    		bw.Write((byte)red);
                                    	}
                                    }
+                                   for (int ip = 0; ip < (4 - (image.Width * (bpp >> 3)) % 4) % 4; ip++)
+                                   	bw.Write((byte)0);
                                }
 
 				fs = File.Create(fileName);
