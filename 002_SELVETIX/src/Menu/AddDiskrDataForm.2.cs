@@ -166,7 +166,6 @@ namespace Menu
             else if (ShowEvent && SELVETIX.MainForm.MForm.Device.Event.Count > 0)
             {
                 ChanList.Items.Add("Состояние");
-                return;
             }
             else if (ShowDin && tmpPeriferals.Count > 0)
             {
