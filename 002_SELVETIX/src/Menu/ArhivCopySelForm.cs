@@ -405,14 +405,18 @@ namespace Menu
 							catch (System.Exception ex)
 							{
 								SELVETIX.MainForm.MForm.Message.Location = new System.Drawing.Point(228, 240);
+								SELVETIX.MainForm.MForm.Device.WatchDog.PinTimer();
+								SELVETIX.MainForm.MForm.Device.WatchDog.SetTimer();
+
 								SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.WarningCaption,SELVETIX.Variables.Constants_Enums.ErrCopyText + " " + ex.Message , 1, null);
 			
 								SELVETIX.MainForm.MForm.InfoBox.Hide();
 								SELVETIX.MainForm.MForm.InfoBox.Refresh();
+								return;
 							}
 							
-							// This also runs after the inner catch, so the progress box can
-							// reappear even when no copy thread was started.
+							// Reached only when the copy thread and timer were started, since
+							// the inner catch returns.
 							SELVETIX.MainForm.MForm.InfoBox.Show(SELVETIX.Variables.Constants_Enums.WaitDBCopyCaption, SELVETIX.Variables.Constants_Enums.WaitDBCopyText,   new InfoForm.BreakHandler(this.BreakC),  true);
 						}
 						
@@ -442,6 +446,9 @@ namespace Menu
 					catch (System.Exception ex)
 					{
 						SELVETIX.MainForm.MForm.Message.Location = new System.Drawing.Point(228, 240);
+						SELVETIX.MainForm.MForm.Device.WatchDog.PinTimer();
+						SELVETIX.MainForm.MForm.Device.WatchDog.SetTimer();
+
 						SELVETIX.MainForm.MForm.Message.ShowDialog(SELVETIX.Variables.Constants_Enums.WarningCaption, "Ошибка! " + ex.Message, 1, null);
 			
 						SELVETIX.MainForm.MForm.InfoBox.Hide();
