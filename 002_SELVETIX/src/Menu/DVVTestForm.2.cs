@@ -498,6 +498,11 @@ namespace Menu
 					// board.
 					int RelCount = 0;
 					(Relays[RelCount] as RelItemClass).Dev = device;
+					for (int i = 1; i < Relays.Count - 1; i++)
+					{
+						(Relays[i] as RelItemClass).Dev = null;
+						(Relays[i] as RelItemClass).Relay = null;
+					}
 
 					foreach (PeriferalsClass.Channal_class Ch in device.Channal)
 					{
