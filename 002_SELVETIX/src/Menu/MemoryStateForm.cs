@@ -33,6 +33,8 @@ public class MemoryStateForm : Form
   private void BreakC() { BreakCopy = true; }
 
   public ArrayList DirList = new ArrayList();
+  // Folder number of each report row, kept in list row order.
+  private ArrayList RowDirList = new ArrayList();
   public int CurARHID = 0;
   private bool Arh = true;
   public MemoryStateForm()
@@ -183,6 +185,7 @@ public class MemoryStateForm : Form
    try
    {
     DirList.Clear();
+    RowDirList.Clear();
     // DirList holds strings in archive mode and ints in report mode, so it must be cleared before
     // either mode fills it.
     DirList.TrimToSize();            
@@ -250,12 +253,13 @@ public class MemoryStateForm : Form
         FInfo = new FileInfo(@"\Storage Card\Reports\" + SELVETIX.MainForm.MForm.Device.PrjName + @"\" + iq.ToString() + @"\Report.rmt");
         dirsize += FInfo.Length;
        
-       // A folder with no matching report entry adds no list row, so list rows and DirList indexes
-       // can drift apart.
+       // A folder with no matching report entry adds no list row; RowDirList keeps the folder of
+       // each row.
        foreach(SELVETIX.Variables.ReportClass r in SELVETIX.MainForm.MForm.Device.Report)
         if(iq == r.Index)
         {
          ArhiveList.Items.Add(r.Name + " (" + System.Math.Round((double)dirsize/1000000.0, 2).ToString() + ")");
+         RowDirList.Add(iq);
         }
       }      
       if(ArhiveList.Items.Count > 0) ArhiveList.SelectedIndex = 0;
@@ -326,10 +330,9 @@ public class MemoryStateForm : Form
        if(Directory.Exists(@"\Hard Disk"))
        {
 	    DirToSaveIndex = ArhiveList.SelectedIndex;
-		// The list index is used straight as a DirList index, so it is checked against the DirList
-		// range.
-		if((DirToSaveIndex < 0) || (DirToSaveIndex > DirList.Count - 1)) return;
-		DirToSave = (int)DirList[DirToSaveIndex];
+		// The list index is used straight as a RowDirList index, so it is checked against its range.
+		if((DirToSaveIndex < 0) || (DirToSaveIndex > RowDirList.Count - 1)) return;
+		DirToSave = (int)RowDirList[DirToSaveIndex];
 		if(!Directory.Exists(@"\Storage Card\Reports\" + SELVETIX.MainForm.MForm.Device.PrjName + @"\" + DirToSave.ToString()))
 		{
 		 SELVETIX.MainForm.MForm.Message.Location = new Point(228, 240);
