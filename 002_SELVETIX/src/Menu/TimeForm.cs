@@ -36,6 +36,7 @@ namespace Menu
 		/// Selected field, 1 to CountPunkts: 1 Day, 2 Month, 3 Year, 4 Hour, 5 Minute, 6 Sec.
 		/// </summary>
 		private byte CurrPunkt = 1;
+		private bool FieldsLoaded = false;
 
 		public TimeForm()
 		{
@@ -334,29 +335,21 @@ namespace Menu
 								Day = bYear[Month-1];
 						}
 						else // (Month==2)
-							switch(Year)
+						{
+							// Only a leap year allows 29 February; for any other year February stops
+							// at 28.
+							if(DateTime.IsLeapYear(Year))
 							{
-								// Only these years allow 29 February; for any other year February
-								// stops at 28.
-								case 2004:
-								case 2008:
-								case 2012:
-								case 2016:
-								case 2020:
-								case 2024:
-								case 2028:
-									if(Day>29) 
-										Day=29;
-									break;
-								default:
-									if(Day>28) 
-										Day=28;
-									break;
+								if(Day>29) 
+									Day=29;
 							}
+							else if(Day>28) 
+								Day=28;
+						}
 						this.Day.Text = "   " + Day.ToString();
 					break;
 					// Changing month or year does not re-clamp the day; 31 with month 4 stays
-					// until Enter, where the DateTime constructor throws.
+					// until Enter, where the DateTime constructor throws and the form stays open.
 					case 2://month
 						if(Day<1) 
 							Day=1;
@@ -453,10 +446,11 @@ namespace Menu
 						}
 						MainForm.MForm.Device.Set_Time(Time.GetDateTime());
 					}
-					catch(Exception){}
+					catch(Exception){ return; }
 					MenuKeyUpDown(CurrPunkt, Color.White, Color.Black);
 					CurrPunkt = 1;
 					MenuKeyUpDown(CurrPunkt, Color.MediumBlue, Color.Yellow);
+					FieldsLoaded = false;
 					this.Close();
 				}
 				if(e.KeyCode == Keys.Escape)
@@ -464,6 +458,7 @@ namespace Menu
 					MenuKeyUpDown(CurrPunkt, Color.White, Color.Black);
 					CurrPunkt = 1;
 					MenuKeyUpDown(CurrPunkt, Color.MediumBlue, Color.Yellow);
+					FieldsLoaded = false;
 					this.Close();
 				}
 				if(e.KeyCode == Keys.PrintScreen)
@@ -475,7 +470,10 @@ namespace Menu
 		{
 			try
 			{
-				// Every repaint reloads all six fields from the local clock.
+				// The first repaint after opening loads all six fields from the local clock.
+				if(FieldsLoaded)
+					return;
+				FieldsLoaded = true;
 				DateTime dt = Time.GetDateTime();
 				this.Day.Text = "   " + dt.Day.ToString();
 				this.Month.Text = "   " + dt.Month.ToString();
