@@ -31,6 +31,7 @@ namespace Menu
 		public delegate TimeSpan Get_Val_Handler();
 		private Set_Val_Handler Set_Val;
 		private TimeSpan TimeS= new TimeSpan();
+		private bool FieldsLoaded = false;
 
 		public TimeSForm()
 		{
@@ -268,6 +269,7 @@ namespace Menu
 		{
 			this.Text = Caption;
 			this.Set_Val = Set_Val;
+			FieldsLoaded = false;
 			if (Get_Val!=null)
 			{
 				TimeS = Get_Val();
@@ -282,14 +284,18 @@ namespace Menu
 
 
 		/// <summary>
-		/// Every repaint of the form reloads the three fields from TimeS, which only ShowDialog
+		/// The first repaint after ShowDialog loads the three fields from TimeS, which only ShowDialog
 		/// sets. The position is corrected here because Height and Width are known by now.
 		/// </summary>
 		private void TimeForm_Paint(object sender, PaintEventArgs e) 
 		{
-			Hour.Text = "   "+TimeS.Hours.ToString();
-			Minute.Text = "   "+TimeS.Minutes.ToString();
-			Sec.Text = "   "+TimeS.Seconds.ToString();
+			if (!FieldsLoaded)
+			{
+				Hour.Text = "   "+TimeS.Hours.ToString();
+				Minute.Text = "   "+TimeS.Minutes.ToString();
+				Sec.Text = "   "+TimeS.Seconds.ToString();
+				FieldsLoaded = true;
+			}
 			if (Location.Y+Height>600) Location = new Point(Location.X, 590-Height);
 			if (Location.X+Width>800) Location = new Point(790-Width,Location.Y);
 		}
