@@ -390,7 +390,7 @@ namespace Menu
 			if (Max_Width<Text.Length) Max_Width=Text.Length;
 			if (pListAdd!=null)
 			{
-				CountPunkts++;
+				if (CountPunkts < MaxCountPunkts) CountPunkts++;
 				if (Max_Width<8) Max_Width = 8;
 			}
 
