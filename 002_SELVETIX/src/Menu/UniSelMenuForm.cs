@@ -436,8 +436,8 @@ namespace Menu
 				//Находим длину самого длинного названия
 				CountPunkts = (byte)pList.Count;
 				// Rows beyond the pool size are not shown.
-				if(CountPunkts > MaxCountPunkts)
-					CountPunkts = MaxCountPunkts;
+				if(CountPunkts > MaxCountPunkts - (pListAdd != null ? 1 : 0))
+					CountPunkts = (byte)(MaxCountPunkts - (pListAdd != null ? 1 : 0));
 
 				foreach(NamesClass nc in pList)
 				{
