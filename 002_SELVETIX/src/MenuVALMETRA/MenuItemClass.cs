@@ -228,8 +228,11 @@ namespace MenuVALMETRA
             {
                 // The timer stops itself when the panel loses focus, so the value stops refreshing
                 // while a child panel or another panel is in front.
-                UpdateThread.Dispose();
-                UpdateThread = null;
+                Timer tTimer = Interlocked.Exchange(ref UpdateThread, null);
+                if (tTimer != null)
+                {
+                    tTimer.Dispose();
+                }
                 return;
             }
             if (Visible)
