@@ -208,7 +208,10 @@ namespace RMTMenu
 					flag = true;
 				}
 				Constants_Enums.PrjDir = Constants_Enums.ProjectsStorage + "\\";
-				Device.SaveProject(item.Name, true, true);
+				if (!flag)
+				{
+					Device.SaveProject(item.Name, true, true);
+				}
 				Threads.StartThreads();
 			}
 			else
