@@ -110,8 +110,10 @@ namespace RMTMenu
                     return;
             MainForm.MForm.InfoBox.Show(Constants_Enums.WaitKonfigSaveCaption, Constants_Enums.WaitKonfigSaveText);
             MainForm.MForm.InfoBox.Refresh();
-            MainForm.MForm.Device.SaveProject(Name, true, false);
-            Message.ShowDialog(Constants_Enums.SaveOkText, Constants_Enums.SaveCaption, (byte)MessageForm.MesFormType.Ok);
+            if (MainForm.MForm.Device.SaveProject(Name, true, false))
+                Message.ShowDialog(Constants_Enums.SaveOkText, Constants_Enums.SaveCaption, (byte)MessageForm.MesFormType.Ok);
+            else
+                Message.ShowDialog(Constants_Enums.SaveSettingsErrText, Constants_Enums.WarningCaption, (byte)MessageForm.MesFormType.Ok);
             MainForm.MForm.InfoBox.Hide();
             MainForm.MForm.InfoBox.Refresh();
         }
@@ -282,9 +284,10 @@ namespace RMTMenu
                 if (!Device.LoadProject(item.Name, false))
                     fail = true;
                 Constants_Enums.PrjDir = "\\Storage Card\\Projects\\";
-                // The save runs even when the load failed, and it runs before threads restart, so
+                // The save runs only when the load succeeded, and it runs before threads restart, so
                 // it must not depend on the stopped threads.
-                Device.SaveProject(item.Name, true, true);
+                if (!fail)
+                    Device.SaveProject(item.Name, true, true);
                 Threads.StartThreads();
             }
             else
