@@ -685,9 +685,14 @@ namespace RMTMenu
             }
             MainForm.MForm.InfoBox.Show(Constants_Enums.WaitKonfigSaveCaption, Constants_Enums.WaitKonfigSaveText);
             MainForm.MForm.InfoBox.Refresh();
-            Device.SaveProject(Name, true, false);
-
-            Message.ShowDialog(Constants_Enums.SaveOkText, Constants_Enums.SaveCaption, (byte)1);
+            if (!Device.SaveProject(Name, true, false))
+            {
+                Message.ShowDialog(Constants_Enums.SaveSettingsErrText, Constants_Enums.WarningCaption, (byte)1);
+            }
+            else
+            {
+                Message.ShowDialog(Constants_Enums.SaveOkText, Constants_Enums.SaveCaption, (byte)1);
+            }
 
             MainForm.MForm.InfoBox.Hide();
             MainForm.MForm.InfoBox.Refresh();
