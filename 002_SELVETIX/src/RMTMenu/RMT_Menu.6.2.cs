@@ -218,6 +218,20 @@ namespace RMTMenu
         {
             NeedUpdateFlag = true;
         }
+
+        // Compares dotted versions part by part as numbers; a missing or empty part counts as 0.
+        private static int CompareVersions(string a, string b)
+        {
+            string[] pa = a.Split('.');
+            string[] pb = b.Split('.');
+            for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+            {
+                uint va = (i < pa.Length && pa[i].Length > 0) ? Convert.ToUInt32(pa[i]) : 0;
+                uint vb = (i < pb.Length && pb[i].Length > 0) ? Convert.ToUInt32(pb[i]) : 0;
+                if (va != vb) return va > vb ? 1 : -1;
+            }
+            return 0;
+        }
         /// <summary>
         /// The update is offered only when the flash disk holds a newer version than the running
         /// one.
@@ -258,16 +272,15 @@ namespace RMTMenu
                             DateTime Ar = DateTime.ParseExact(Ad, "dd.MM.yyyy", DateTimeFormatInfo.InvariantInfo);
                             DateTime Br = DateTime.ParseExact(MainForm.ReleaseDate, "dd.MM.yyyy", DateTimeFormatInfo.InvariantInfo);
 
-                            // Dots are stripped and the digits read as one number, so "1.2.3"
-                            // becomes 123. Any other non-digit character throws, and the outer
+                            // The versions are compared part by part between the dots, each part
+                            // as a number. Any other non-digit character throws, and the outer
                             // catch then shows the no-update warning.
-                            uint VA = Convert.ToUInt32(A.Replace(".", ""));
-                            uint VB = Convert.ToUInt32(B.Replace(".", ""));
+                            int VC = CompareVersions(A, B);
 
                             // The file is taken as newer only if its version number is greater, or
                             // the numbers are equal and its date is later. Equal version and equal
                             // date fall through to the no-update warning.
-                            if (VA > VB || (VA == VB && Ar > Br))
+                            if (VC > 0 || (VC == 0 && Ar > Br))
                             {
                                 Message.ShowDialog(Constants_Enums.UpdateCaption, "Version: " + B + " -> " + A + " \n" + "Date: " + MainForm.ReleaseDate + " -> " + Ad, 1);
 
