@@ -137,6 +137,10 @@ namespace Registrator_RMT59_V2.Visual_components
             // 1 it is (5, 1, 356, 182).
             DrawRect = new Rectangle(5, BorderWidth, ClientRectangle.Width - 6 - (BorderWidth << 1), ClientRectangle.Height - (BorderWidth << 1));
             // Font height is 55% of control height, so 184 gives 101.2.
+            if (ChanValFont != null)
+            {
+                ChanValFont.Dispose();
+            }
             ChanValFont = new FontEx("GenericSansSerif", (float)(ClientRectangle.Height * 0.55), Font_Style);
             if (Table == null)
             {
