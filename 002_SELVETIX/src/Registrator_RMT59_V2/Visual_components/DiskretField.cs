@@ -76,6 +76,7 @@ namespace Registrator_RMT59_V2.Visual_components
 		{
 			this.pValue = value;
 			this.pErrorStr = Err; 
+			if (Table == null) return;
 		
 			if (Err != "") 
 			{
@@ -102,6 +103,7 @@ namespace Registrator_RMT59_V2.Visual_components
 			// 2 gives (5,2,90,36).
 			this.DrawRect = new Rectangle(5,this.BorderWidth,this.ClientRectangle.Width-6-(this.BorderWidth<<1),this.ClientRectangle.Height-(this.BorderWidth<<1));
             // Font height is 55% of the client height, e.g. 22 for a 40 px control.
+            if (ChanValFont != null) ChanValFont.Dispose();
             ChanValFont = new OpenNETCF.Drawing.FontEx("GenericSansSerif", 
                 (float)(this.ClientRectangle.Height*.55), Font_Style);
 			if(Table==null) Table = DrawingVALMETRA.GraphicsVALMETRA.FromControl(this);
