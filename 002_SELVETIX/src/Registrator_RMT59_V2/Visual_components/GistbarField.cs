@@ -206,11 +206,15 @@ namespace Registrator_RMT59_V2.Visual_components
             if ((pErrorStr != Err) || (this.GistColor != GistColor) || (pValue != value))
             {
                 pValue = value;
+                // Error text covered the whole area, so leaving the error state needs a full redraw.
+                if (pErrorStr != "") oldValRect = Rectangle.Empty;
                 pErrorStr = Err;
                 // The incremental path only repaints changed strips, so a new color forces a full
                 // redraw of the bar.
                 if (this.GistColor != GistColor) oldValRect = Rectangle.Empty;
                 this.GistColor = GistColor;
+                // Before the first paint there is nothing to draw on; Paint will draw the stored state.
+                if (Table == null || ChanValFont == null) return;
                 // A non-empty error text takes the place of the value; the value is still stored.
                 if (Err != "") ErrorStr = Err;
                 else Value = value;
