@@ -119,7 +119,8 @@ namespace SELVETIX
     {
       ArhDirs = null;
       ArhDir = null;
-      Year.Clear();
+      if (Year != null)
+        Year.Clear();
       System.GC.SuppressFinalize(this);
     }
 
