@@ -16,7 +16,7 @@ namespace SELVETIX
     {
       get
       {
-        if (Month.Count > SelectedMonthId)
+        if (SelectedMonthId >= 0 && Month.Count > SelectedMonthId)
           return (SELVETIX.ArhMonth)Month[SelectedMonthId];
         else
           return null;
