@@ -57,6 +57,8 @@ public class PensTests : IDisposable
 		Assert.Equal(11, Twice(Calc("(D1+D2)*2-sqrt(9)", 3, 4)));
 		Assert.Equal(1, Twice(Calc("D1<D2&!(0)", 3, 4)));
 		Assert.Equal(0, Twice(Calc("D1>D2|0", 3, 4)));
+		Assert.Equal(1, Twice(Calc("D1<D2*2", 3, 4)));
+		Assert.Equal(1, Twice(Calc("D1+2>D2^1", 3, 4)));
 	}
 
 	[Fact]

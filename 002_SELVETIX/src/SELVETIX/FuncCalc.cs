@@ -257,6 +257,19 @@ namespace SELVETIX
                                 }
                             }
                         }
+                        if (Operator != "d")
+                        {
+                            for (int i = 0; i < FC.IOStringParams.Count; i++)
+                            {
+                                TSParam ts = (TSParam)FC.IOStringParams[i];
+                                if (ts.name == Func)
+                                {
+                                    OperClass sub = new OperClass(FC, ts.Value);
+                                    Operator = sub.Operator; X1 = sub.X1; X2 = sub.X2; X = sub.X; Param = sub.Param;
+                                    break;
+                                }
+                            }
+                        }
                     }
                     #endregion
                 }
@@ -812,7 +825,8 @@ namespace SELVETIX
                         if ((Func[i - 1] == ']') && (Func[j] == '[')) { StartPos = j; break; }
                         if ((Func[i - 1] != ']'))
                             if ((Func[j - 1] == '+') || (Func[j - 1] == '-') || (Func[j - 1] == '*')
-                                || (Func[j - 1] == '/') || (Func[j - 1] == '|') || (Func[j - 1] == '&') || (Func[j - 1] == '^')) { StartPos = j; break; }
+                                || (Func[j - 1] == '/') || (Func[j - 1] == '|') || (Func[j - 1] == '&') || (Func[j - 1] == '^')
+                                || (Func[j - 1] == '<') || (Func[j - 1] == '>') || (Func[j - 1] == '=')) { StartPos = j; break; }
                         j--;
                     }
                     j = i;
@@ -821,7 +835,8 @@ namespace SELVETIX
                         if ((Func[i + 1] == '[') && (Func[j] == ']')) { EndPos = j; break; }
                         if ((Func[i + 1] != '['))
                             if ((Func[j + 1] == '+') || (Func[j + 1] == '-') || (Func[j + 1] == '*')
-                                || (Func[j + 1] == '/') || (Func[j + 1] == '|') || (Func[j + 1] == '&') || (Func[j + 1] == '^')) { EndPos = j; break; }
+                                || (Func[j + 1] == '/') || (Func[j + 1] == '|') || (Func[j + 1] == '&') || (Func[j + 1] == '^')
+                                || (Func[j + 1] == '<') || (Func[j + 1] == '>') || (Func[j + 1] == '=')) { EndPos = j; break; }
                         j++;
                         // The right operand reaches the end of the string when no further operator
                         // follows it.
@@ -853,7 +868,8 @@ namespace SELVETIX
                         if ((Func[i - 1] == ']') && (Func[j] == '[')) { StartPos = j; break; }
                         if ((Func[i - 1] != ']'))
                             if ((Func[j - 1] == '+') || (Func[j - 1] == '-') || (Func[j - 1] == '*')
-                                || (Func[j - 1] == '|') || (Func[j - 1] == '&') || (Func[j - 1] == '/')) { StartPos = j; break; }
+                                || (Func[j - 1] == '|') || (Func[j - 1] == '&') || (Func[j - 1] == '/')
+                                || (Func[j - 1] == '<') || (Func[j - 1] == '>') || (Func[j - 1] == '=')) { StartPos = j; break; }
                         j--;
                     }
                     j = i;
@@ -862,7 +878,8 @@ namespace SELVETIX
                         if ((Func[i + 1] == '[') && (Func[j] == ']')) { EndPos = j; break; }
                         if ((Func[i + 1] != '['))
                             if ((Func[j + 1] == '+') || (Func[j + 1] == '-') || (Func[j + 1] == '*')
-                                || (Func[j + 1] == '|') || (Func[j + 1] == '&') || (Func[j + 1] == '/')) { EndPos = j; break; }
+                                || (Func[j + 1] == '|') || (Func[j + 1] == '&') || (Func[j + 1] == '/')
+                                || (Func[j + 1] == '<') || (Func[j + 1] == '>') || (Func[j + 1] == '=')) { EndPos = j; break; }
                         j++;
                         if (j == Func.Length - 1) { EndPos = j; }
                     }
@@ -905,7 +922,8 @@ namespace SELVETIX
                         {
                             if ((Func[i - 1] == ']') && (Func[j] == '[')) { StartPos = j; break; }
                             if ((Func[i - 1] != ']'))
-                                if ((Func[j - 1] == '+') || (Func[j - 1] == '|') || (Func[j - 1] == '&') || (Func[j - 1] == '-')) { StartPos = j; break; }
+                                if ((Func[j - 1] == '+') || (Func[j - 1] == '|') || (Func[j - 1] == '&') || (Func[j - 1] == '-')
+                                    || (Func[j - 1] == '<') || (Func[j - 1] == '>') || (Func[j - 1] == '=')) { StartPos = j; break; }
                             j--;
                         }
                         j = i;
@@ -913,7 +931,8 @@ namespace SELVETIX
                         {
                             if ((Func[i + 1] == '[') && (Func[j] == ']')) { EndPos = j; break; }
                             if ((Func[i + 1] != '['))
-                                if ((Func[j + 1] == '+') || (Func[j + 1] == '|') || (Func[j + 1] == '&') || (Func[j + 1] == '-')) { EndPos = j; break; }
+                                if ((Func[j + 1] == '+') || (Func[j + 1] == '|') || (Func[j + 1] == '&') || (Func[j + 1] == '-')
+                                    || (Func[j + 1] == '<') || (Func[j + 1] == '>') || (Func[j + 1] == '=')) { EndPos = j; break; }
                             j++;
                             if (j == Func.Length - 1) { EndPos = j; }
                         }
