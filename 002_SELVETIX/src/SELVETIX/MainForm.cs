@@ -1717,7 +1717,7 @@ namespace SELVETIX
                     Threads.StopThreads();
                     if (Device.COM != null) Device.COM.Close();
                     System.Threading.Thread.Sleep(3000);
-                    Device.COM.Open("COM0:", Constants_Enums.ComSpeed[(int)Device.InCOM_BaudRate], 1000);
+                    if (Device.COM != null) Device.COM.Open("COM0:", Constants_Enums.ComSpeed[(int)Device.InCOM_BaudRate], 1000);
                     Threads.StartThreads();
                     Device.WatchDog.SetTimer();
                 }
