@@ -274,18 +274,28 @@ namespace SELVETIX
                         return;
                     }
 
-                    Dev.FindDevices();
-
-
-
-                    // The workers are restarted only after a scan that completed without an
-                    // exception.
-                    Threads.StartThreads();
+                    try
+                    {
+                        Dev.FindDevices();
+                    }
+                    finally
+                    {
+                        // The workers are restarted after the scan, also when it ends with an
+                        // exception.
+                        Threads.StartThreads();
+                    }
 
                     Threads.FindPeriferals_interface = null;
                 }
 
-                catch { }
+                catch (Exception exc)
+                {
+                    Constants_Enums.SetErrorEvent(null, new ErrorEventArgs("Поиск устройств. Ошибка: " + exc.Message, 0));
+                }
+                finally
+                {
+                    Threads.FindPeriferals_interface = null;
+                }
             }
         }
         #endregion
