@@ -470,8 +470,8 @@ namespace SELVETIX
         {
             /// <summary>
             /// Stops the workers, searches for devices and starts the workers again. If the stop
-            /// times out, the search does not run and the workers stay stopped. Any exception is
-            /// swallowed.
+            /// times out, the search does not run and the workers stay stopped. An exception is
+            /// reported and the workers are started again.
             /// </summary>
             public static void Work()
             { 
@@ -489,6 +489,7 @@ namespace SELVETIX
                     {
                         // Зукрылись по таймауту сигнализируем об ошибке и выходим с выдачей сообщения оператору
                         Constants_Enums.SetErrorEvent(null, new ErrorEventArgs("Поиск устройств. Невозможно закрыть поток(ки).", 0));
+                        FindPeriferals_interface = null;
                         return;
                     }
 
@@ -499,8 +500,12 @@ namespace SELVETIX
 
                     FindPeriferals_interface = null;
                 }
-                catch
-                { }
+                catch (Exception exc)
+                {
+                    Constants_Enums.SetErrorEvent(null, new ErrorEventArgs("Поиск устройств. Ошибка: " + exc.Message, 0));
+                    StartThreads();
+                    FindPeriferals_interface = null;
+                }
             }
         }
         /// <summary>
