@@ -329,6 +329,8 @@ namespace SELVETIX.Variables
                     {
                         cl.PVIType = TmpByte;
                     }
+                    error_result += result;
+                    result = 0;
                 } //если токовый выход
             } //по каждому каналу
             return error_result;
@@ -1156,6 +1158,10 @@ namespace SELVETIX.Variables
 							}
 						}
 						Value = rd;
+						if (Value == rd && State == Func.LastErrorCode)
+						{
+							State = 0;
+						}
 					} //lock
 				}
 				if (Type==3)
