@@ -174,6 +174,9 @@ public class PensTests : IDisposable
 		r.DelReport(0);
 		Assert.True(r.ReadReport(0, ref at, ref at2, ref avg, ref pc, ref max, ref mt, ref min, ref nt, ref integr, ref breaks));
 		Assert.Equal(on.AddHours(1), at);
+		// a page past the end deletes nothing
+		r.DelReport(5);
+		Assert.True(r.ReadReport(0, ref at, ref at2, ref avg, ref pc, ref max, ref mt, ref min, ref nt, ref integr, ref breaks));
 	}
 
 	[Fact]

@@ -926,6 +926,7 @@ namespace SELVETIX.Variables
 		{
 			FileStream fsrep=null;//исх
 			FileStream wfsrep=null;
+			bool restore=false;
 			string settingsfile="\\Storage Card\\Reports\\"+ParentDevice.PrjName+"\\"+Index.ToString();
 			lock(this){
 				try{
@@ -963,19 +964,25 @@ namespace SELVETIX.Variables
 									x ++;
 								}
 								wfsrep.Write(BytesBeforeEndPage,0, BytesBeforeEndPage.Length);
-							}
-						}
+								wfsrep.Flush();
+							} else restore=true;
+						} else if (FileIndex!=0) restore=true;
 					}
 				}catch(Exception e){
+					restore=true;
 					Constants_Enums.SetErrorEvent(this,new ErrorEventArgs("Ошибка удаления страницы "+FileIndex.ToString()+" отчёта "+Name+"."+e.Message,Constants_Enums.ERROR));
 				}finally{
 					if (fsrep!=null) fsrep.Close();
-					// Report.old is deleted on every path, including after an exception.
-					File.Delete(settingsfile+"\\Report.old");
 					if (wfsrep!=null) {
                         wfsrep.Flush();
                         wfsrep.Close();
 					}
+					if (restore&&File.Exists(settingsfile+"\\Report.old")){
+						File.Delete(settingsfile+"\\Report.rmt");
+						File.Move(settingsfile+"\\Report.old",settingsfile+"\\Report.rmt");
+					}
+					// Report.old is removed on every path; when no replacement was written it is moved back first.
+					File.Delete(settingsfile+"\\Report.old");
 				}
 			}
 		}
