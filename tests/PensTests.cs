@@ -97,6 +97,24 @@ public class PensTests : IDisposable
 	}
 
 	[Fact]
+	public void RelayFormulaErrorClearsWhenTheFormulaRecoversToTheRelaysState()
+	{
+		PenClass src = Dev.AddPen("");
+		Dev.AddPeriferal("Плата д.вх./реле");
+		PeriferalsClass p = (PeriferalsClass)Dev.Periferals[0];
+		p.AddChannal("2");
+		PeriferalsClass.Channal_class relay = (PeriferalsClass.Channal_class)p.Channal[0];
+		relay.AddData(0, 0);
+		relay.Set_Calc("D1");
+		src.cError = 3;
+		relay.RefreshRelayState();
+		Assert.Equal(3, relay.State);
+		src.cError = 0;
+		relay.RefreshRelayState();
+		Assert.Equal(0, relay.State);
+	}
+
+	[Fact]
 	public void PenSkipsJumpsOverMaxVarAtMostMaxSkipTimes()
 	{
 		PenClass src = Dev.AddPen(""), pen = Dev.AddPen("");

@@ -1022,6 +1022,9 @@ namespace SELVETIX.Variables
 						}
 					
 						Value=d;
+						// A formula that recovers to the relay's present state clears its own error too.
+						if(Value==d && this.State==Func.LastErrorCode)
+							this.State=0;
 					}
 				}
 				if(Type==3)
