@@ -587,6 +587,20 @@ namespace RMTMenu
         //приватные методы для программирования
         private void NeedUpdate() { NeedUpdateFlag = true; }
 
+        // Compares dotted versions part by part as numbers; a missing or empty part counts as 0.
+        private static int CompareVersions(string a, string b)
+        {
+            string[] pa = a.Split('.');
+            string[] pb = b.Split('.');
+            for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+            {
+                uint va = (i < pa.Length && pa[i].Length > 0) ? Convert.ToUInt32(pa[i]) : 0;
+                uint vb = (i < pb.Length && pb[i].Length > 0) ? Convert.ToUInt32(pb[i]) : 0;
+                if (va != vb) return va > vb ? 1 : -1;
+            }
+            return 0;
+        }
+
         private bool ExecuteProgramming(MenuItemClass item)
         {
             if (MainForm.MForm.AccessC.CurrentUser != null)
@@ -649,15 +663,14 @@ namespace RMTMenu
                             // month. Any other form throws FormatException, which the outer catch
                             // handles.
                             DateTime yDate = DateTime.ParseExact(MainForm.ReleaseDate, "dd.MM.yyyy", System.Globalization.DateTimeFormatInfo.InvariantInfo);
-                            // Dots are stripped and the digits are read as one number, so "2.1.5"
-                            // becomes 215 and "2.1.4" becomes 214. A non-digit or a missing line
-                            // throws, and the catch below reports that no usable update was found.
-                            UInt32 x = Convert.ToUInt32(UpdateVersion.Replace(".", ""));
-                            UInt32 y = Convert.ToUInt32(CurrentVersion.Replace(".", ""));
+                            // The versions are compared part by part between the dots, each part
+                            // as a number. A non-digit or a missing line throws, and the catch
+                            // below reports that no usable update was found.
+                            int c = CompareVersions(UpdateVersion, CurrentVersion);
                             // An update is offered only when its number is higher, or when the
                             // numbers are equal and its date is later. An equal number with the
                             // same or an earlier date falls through to the no-update message.
-                            if (x > y || (x == y && xDate > yDate))
+                            if (c > 0 || (c == 0 && xDate > yDate))
                             {
                                 Message.ShowDialog(Constants_Enums.UpdateCaption, "Version: " + CurrentVersion + " -> " + UpdateVersion +
                                                                                 " \nDate: " + MainForm.ReleaseDate + " -> " + UpdateDate, 1, null);
