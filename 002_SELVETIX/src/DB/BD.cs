@@ -1915,8 +1915,8 @@ namespace DB
                         }
 
                         string fileReadName = (FD_Sort[o] as DirectoryInfo).FullName + "\\" + myPen.DBName + fileextPen;
-                        // A day without this channel's .pen makes FileMode.Open throw, which ends
-                        // the whole search with false.
+                        // A day without this channel's file is passed over.
+                        if (!File.Exists(fileReadName)) continue;
                         readstream = new FileStream(fileReadName, FileMode.Open, FileAccess.Read);
 
                         // iR -1 means DT_index lies before this file's first record. iR becomes 0
@@ -2067,6 +2067,7 @@ namespace DB
                         }
 
                         string fileReadName = (FD_Sort[o] as DirectoryInfo).FullName + "\\" + mySet.ParentPen.DBName + "\\" + mySet.DBName + fileextUst;
+                        if (!File.Exists(fileReadName)) continue;
                         readstream = new FileStream(fileReadName, FileMode.Open, FileAccess.Read);
 
                         if (!GetIndex(readstream, L_set, DT_index, IndexType, out mySet.iR))
@@ -2210,6 +2211,7 @@ namespace DB
                         }
 
                         string fileReadName = (FD_Sort[o] as DirectoryInfo).FullName + "\\" + mySet.ParentPen.DBName + "\\" + mySet.DBName + fileextTrend;
+                        if (!File.Exists(fileReadName)) continue;
                         readstream = new FileStream(fileReadName, FileMode.Open, FileAccess.Read);
 
                         if (!GetIndex(readstream, L_set, DT_index, IndexType, out mySet.iR))
@@ -2353,6 +2355,7 @@ namespace DB
                         }
 
                         string fileReadName = (FD_Sort[o] as DirectoryInfo).FullName + "\\" + mySet.DBName + fileextEvent;
+                        if (!File.Exists(fileReadName)) continue;
                         readstream = new FileStream(fileReadName, FileMode.Open, FileAccess.Read);
 
                         if (!GetIndex(readstream, L_set, DT_index, IndexType, out mySet.iR))
@@ -2496,6 +2499,7 @@ namespace DB
                         }
 
                         string fileReadName = (FD_Sort[o] as DirectoryInfo).FullName + "\\" + mySet.DBName + fileextRele;
+                        if (!File.Exists(fileReadName)) continue;
                         readstream = new FileStream(fileReadName, FileMode.Open, FileAccess.Read);
 
                         if (!GetIndex(readstream, L_set, DT_index, IndexType, out mySet.iR))
