@@ -3,9 +3,9 @@
 # stand-in boards on a pseudo-terminal pair for COM0: and runs PMT59.exe under Mono (on $DISPLAY, or Xvfb without one).
 set -e
 cd "$(dirname "$0")"
-dotnet build 002_SELVETIX/PMT59.csproj -nologo -v q && dotnet build stubs/Boards/Boards.csproj -nologo -v q
+dotnet build SELVETIX/PMT59.csproj -nologo -v q && dotnet build stubs/Boards/Boards.csproj -nologo -v q
 mkdir -p "/Storage Card" /tmp/selvetix
-cp -r 002_SELVETIX/bin/Debug/net48/. "/Storage Card/"
+cp -r SELVETIX/bin/Debug/net48/. "/Storage Card/"
 socat pty,raw,echo=0,link=/tmp/selvetix/com0 pty,raw,echo=0,link=/tmp/selvetix/board0 & SOCAT=$!
 while [ ! -e /tmp/selvetix/board0 ]; do sleep 0.1; done
 mono stubs/Boards/bin/Debug/net48/Boards.exe /tmp/selvetix/board0 ${BOARDS:+--boards $BOARDS} </dev/null & BOARD=$!
