@@ -489,7 +489,6 @@ namespace SELVETIX
                     {
                         // Зукрылись по таймауту сигнализируем об ошибке и выходим с выдачей сообщения оператору
                         Constants_Enums.SetErrorEvent(null, new ErrorEventArgs("Поиск устройств. Невозможно закрыть поток(ки).", 0));
-                        FindPeriferals_interface = null;
                         return;
                     }
 
@@ -497,13 +496,14 @@ namespace SELVETIX
 
                     // Запускаем потоки опроса перьев и периферии
                     StartThreads();
-
-                    FindPeriferals_interface = null;
                 }
                 catch (Exception exc)
                 {
                     Constants_Enums.SetErrorEvent(null, new ErrorEventArgs("Поиск устройств. Ошибка: " + exc.Message, 0));
                     StartThreads();
+                }
+                finally
+                {
                     FindPeriferals_interface = null;
                 }
             }
