@@ -184,6 +184,25 @@ public class BoardsTests : IDisposable
 	}
 
 	[Fact]
+	public void SearchPromptsForAStoredBoardWhoseRequestCannotBeSent()
+	{
+		DeviceVariables d = Device("adc:1,adc:2");
+		d.SlotCount = 2;
+		d.FindDevices();
+		((PeriferalsClass)d.Periferals[0]).Type = 99;
+		Run(d.FindDevices);
+		Until(() => d.ShowMessageFlag == 1);
+		d.COM.Close();
+		d.ShowMessageFlag = 0;
+		Until(() => d.ShowMessageFlag != 0 || d.FindState == 100);
+		Assert.Equal(2, d.ShowMessageFlag);
+		Assert.Equal(2, d.Addr);
+		d.ShowMessageFlag = 0;
+		Until(() => d.FindState == 100);
+		Assert.Equal(2, d.Periferals.Count);
+	}
+
+	[Fact]
 	public void ExternalAsciiPortAnswersTheHostAndC8SavesTheProject()
 	{
 		DeviceVariables d = Device(null);

@@ -142,7 +142,9 @@ namespace SELVETIX.Variables
                         do
                         {
                             err_ind += 1;
-                            // The reply is read only when Transmit returns 0.
+                            // The reply is read only when Transmit returns 0; a failed send
+                            // counts as no reply, not as the previous board's.
+                            bufReceive = "";
                             if (COM.Transmit(":" + p.Address.ToString() + ";0;") == 0)
                             {
                                 bufReceive = COM.Receive();
