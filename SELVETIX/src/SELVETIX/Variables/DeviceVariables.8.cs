@@ -1945,7 +1945,7 @@ namespace SELVETIX.Variables
         /// <summary>
         /// Writes Device.rmt into the project folder. With Allsettings it also writes every
         /// element, records this as the last project unless ToFlash is set, and reports the save.
-        /// It always returns true; failures are only reported through the error event.
+        /// A failure is reported through the error event and returns false.
         /// </summary>
         public bool SaveProject(string PrjName, bool Allsettings, bool ToFlash)
         {
@@ -2062,6 +2062,8 @@ namespace SELVETIX.Variables
             catch (Exception e)
             {
                 Constants_Enums.SetErrorEvent(this, new ErrorEventArgs("Сбой сохранения проекта <" + PrjName + ">. " + e.Message, 0));
+                ITsLoadPrjNow = false;
+                return false;
             }
             finally
             {
