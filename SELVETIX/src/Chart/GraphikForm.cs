@@ -2667,7 +2667,6 @@ namespace Chart
         /// </summary>
         public void Show(SELVETIX.Variables.ScreenClass Screen, int X, int Y, int Width, int Height, byte Mode)
         {
-            this.Screen = Screen;
 
 
             // 1) Если мы приказали закрыть форму, то сначала нужно закрыть все бесконечные циклы
@@ -2677,6 +2676,7 @@ namespace Chart
             if          ((ArhViewThread == null)  && (PMoveThread == null)   && 
                         (SetPointThread == null) && (RedrawThread == null))
             {
+                this.Screen = Screen;
                 // инициализируем
                 lock(Screen.Pen.SyncRoot)
                 {
@@ -3000,14 +3000,14 @@ namespace Chart
                 UniPen.Color = Color.Red;
             }
 
-            FirstPaint(Align);
-
             // An out-of-range speed index falls back to index 7 (250 ms per pixel) before the
-            // timer period is read from Pspeed.
+            // layout and the timer period are read from Pspeed.
             if (Screen.Graphic.PaperSpeed >= Pspeed.Length)
             {
                 Screen.Graphic.PaperSpeed = (byte)(Pspeed.Length - 3);
             }
+
+            FirstPaint(Align);
 
             if (Screen.ParentDevice.TypeOfScreenData == 0)
             {
@@ -3051,12 +3051,12 @@ namespace Chart
             {        
                 this.Graphik = DrawingVALMETRA.GraphicsVALMETRA.FromControl(this);
 
-                FirstPaint(Align);
-
                 if (Screen.Graphic.PaperSpeed >= Pspeed.Length)
                 {
                     Screen.Graphic.PaperSpeed = (byte)(Pspeed.Length - 3);
                 }
+
+                FirstPaint(Align);
 
                 //Запускаем перерисовку
                 ThreadRunning = true;
